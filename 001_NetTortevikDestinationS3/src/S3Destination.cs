@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Net.Tortevik.Destination.Core;
 using Net.Tortevik.Destination.License;
+using LicenseProvider = Net.Tortevik.Destination.License.LicenseProvider;
 using S3Resources = Net.Tortevik.Destination.S3.Resources.LocalStrings;
 
 namespace Net.Tortevik.Destination.S3

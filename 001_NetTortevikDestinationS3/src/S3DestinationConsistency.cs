@@ -3,7 +3,7 @@ using Net.Tortevik.Destination.License;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Resources = Net.Tortevik.Destination.S3.Resources.LocalStrings;
+using S3Resources = Net.Tortevik.Destination.S3.Resources.LocalStrings;
 
 namespace Net.Tortevik.Destination.S3
 {
@@ -130,44 +130,44 @@ namespace Net.Tortevik.Destination.S3
         {
             // Bucket messages are created on first use, shared by all instances, and all carry
             // ConsistencyCodeBucket so that RemoveMessages can clear them together.
-            get { return _emptyBucketMessage ?? (_emptyBucketMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, Resources.ConsistencyBucketIsEmpty, 2)); }
+            get { return _emptyBucketMessage ?? (_emptyBucketMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, S3Resources.ConsistencyBucketIsEmpty, 2)); }
         }
 
         public static IConsistencyMessage LengthBucketNameMessage
         {
-            get { return _lengthBucketNameMessage ?? (_lengthBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, Resources.ConsistencyBucketNameLength, 2)); }
+            get { return _lengthBucketNameMessage ?? (_lengthBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, S3Resources.ConsistencyBucketNameLength, 2)); }
         }
 
         public static IConsistencyMessage FirstCharacterBucketNameMessage
         {
-            get { return _firstCharacterBucketNameMessage ?? (_firstCharacterBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, Resources.ConsistensyBucketFirstCharMessage, 2)); }
+            get { return _firstCharacterBucketNameMessage ?? (_firstCharacterBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, S3Resources.ConsistensyBucketFirstCharMessage, 2)); }
         }
 
         public static IConsistencyMessage IpInBucketNameMessage
         {
-            get { return _ipInBucketNameMessage ?? (_ipInBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, Resources.ConsistencyBucketContainsIPMessage, 2)); }
+            get { return _ipInBucketNameMessage ?? (_ipInBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, S3Resources.ConsistencyBucketContainsIPMessage, 2)); }
         }
 
         public static IConsistencyMessage CharsOfBucketNameMessage
         {
-            get { return _charsOfBucketNameMessage ?? (_charsOfBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, Resources.ConsistencyBucketCharsMessage, 2)); }
+            get { return _charsOfBucketNameMessage ?? (_charsOfBucketNameMessage = new DefaultConsistencyMessage(ConsistencyCodeBucket, ConsistencyType.Error, S3Resources.ConsistencyBucketCharsMessage, 2)); }
         }
 
         public static IConsistencyMessage EmptyAccessKeyMessage
         {
-            get { return _emptyAccessKeyMessage ?? (_emptyAccessKeyMessage = new DefaultConsistencyMessage(ConsistencyCodeAccessKey, ConsistencyType.Error, Resources.ConsistencyAccessKeyIsEmpty, 0)); }
+            get { return _emptyAccessKeyMessage ?? (_emptyAccessKeyMessage = new DefaultConsistencyMessage(ConsistencyCodeAccessKey, ConsistencyType.Error, S3Resources.ConsistencyAccessKeyIsEmpty, 0)); }
         }
 
         public static IConsistencyMessage EmptySecretKeyMessage
         {
-            get { return _emptySecretKeyMessage ?? (_emptySecretKeyMessage = new DefaultConsistencyMessage(ConsistencyCodeSecretKey, ConsistencyType.Error, Resources.ConsistencySecretKeyIsEmpty, 1)); }
+            get { return _emptySecretKeyMessage ?? (_emptySecretKeyMessage = new DefaultConsistencyMessage(ConsistencyCodeSecretKey, ConsistencyType.Error, S3Resources.ConsistencySecretKeyIsEmpty, 1)); }
         }
 
         public IConsistencyMessage InvalidLicenseLevelMessage
         {
             // The message text is built on first access, from the destination of whichever
             // instance asks first, and is then cached in a static field.
-            get { return _invalidLicenseLevelMessage ?? (_invalidLicenseLevelMessage = new DefaultConsistencyMessage(ConsistencyCodeLicenseKey, ConsistencyType.Error, string.Format(Resources.LicenseErrorMessage0Upgrade1, LicenseProvider.GetLicenseName(S3Destination.LicenseLevel), Destination.Configuration.JobDescription.UpgradeUrl), 0)); }
+            get { return _invalidLicenseLevelMessage ?? (_invalidLicenseLevelMessage = new DefaultConsistencyMessage(ConsistencyCodeLicenseKey, ConsistencyType.Error, string.Format(S3Resources.LicenseErrorMessage0Upgrade1, LicenseProvider.GetLicenseName(S3Destination.LicenseLevel), Destination.Configuration.JobDescription.UpgradeUrl), 0)); }
         }
     }
 }

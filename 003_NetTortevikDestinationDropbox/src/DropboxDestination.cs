@@ -198,9 +198,9 @@ namespace Net.Tortevik.Destination.Dropbox
                 var configuration = sender as DropboxDestinationConfiguration;
                 if (configuration != null)
                 {
-                    // Refreshes only when both values are non-empty; otherwise the plain name is
-                    // shown.
-                    if (!string.IsNullOrEmpty(configuration.AccessToken) && !string.IsNullOrEmpty(configuration.AccessSecret))
+                    // Refreshes when either value is set, as IsSet counts them; otherwise the plain
+                    // name is shown.
+                    if (!string.IsNullOrEmpty(configuration.AccessToken) || !string.IsNullOrEmpty(configuration.AccessSecret))
                     {
                         UpdateTextAsync();
                     }

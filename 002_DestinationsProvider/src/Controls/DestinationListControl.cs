@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Security.Policy;
 using System.Windows.Forms;
-using DestinationsProvider.Dialogs.Models;
 using DestinationsProvider.Resources;
 using Net.Tortevik.Destination.Core;
 

@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using DestinationsProvider.Dialogs.Models;
 using Net.Tortevik.Destination.Core;
 using Net.Tortevik.Destination.License;
+using LicenseProvider = Net.Tortevik.Destination.License.LicenseProvider;
 
 namespace DestinationsProvider.Controls
 {

@@ -241,7 +241,7 @@ namespace DestinationsProvider.Controls
             // With no job description the mode is Demo, not Trial, so selection then depends on
             // the licence level alone.
             return job == null ?
-                ApplicationExecutionMode.Demo
+                ApplicationExecutionMode.DemoMode
                 : job.ExecutionMode;
         }
     }
