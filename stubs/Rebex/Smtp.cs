@@ -68,9 +68,12 @@ namespace Rebex.Net
         {
             var options = security == SslMode.Implicit ? SecureSocketOptions.SslOnConnect
                 : security == SslMode.Explicit ? SecureSocketOptions.StartTls : SecureSocketOptions.None;
-            var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
-            socket.Connect(serverName, serverPort);
-            Run(() => _client.Connect(socket, Settings.SslServerName ?? serverName, serverPort, options));
+            Run(() =>
+            {
+                var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+                socket.Connect(serverName, serverPort);
+                _client.Connect(socket, Settings.SslServerName ?? serverName, serverPort, options);
+            });
         }
 
         public void Login(string userName, string password)

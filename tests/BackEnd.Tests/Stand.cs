@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// Where the stand-ins that tests/run.sh starts are, from its environment.
+    /// </summary>
+    static class Stand
+    {
+        public static string Get(string name)
+        {
+            var value = Environment.GetEnvironmentVariable(name);
+            Assert.False(string.IsNullOrEmpty(value), name + " is not set: run the tests with tests/run.sh");
+            return value;
+        }
+
+        public static int Port(string name)
+        {
+            return int.Parse(Get(name));
+        }
+
+        /// <summary>
+        /// Points the process's HTTP proxy at a stand-in, as http_proxy does for a run.
+        /// </summary>
+        public static void UseProxy(string name)
+        {
+            WebRequest.DefaultWebProxy = new WebProxy(Get(name));
+        }
+
+        /// <summary>
+        /// Waits for a condition that another thread brings about.
+        /// </summary>
+        public static void WaitFor(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// The JSON files a stand-in keeps, newest last.
+        /// </summary>
+        public static string[] Kept(string dirVariable)
+        {
+            var dir = Get(dirVariable);
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json").OrderBy(File.GetLastWriteTimeUtc).ThenBy(x => x).Select(File.ReadAllText).ToArray() : new string[0];
+        }
+
+        public static string TempDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
