@@ -23,7 +23,7 @@ export SMTP_USER=backup SMTP_PASSWORD=secret SMTP_REFUSE=refused1@example.test,r
 export SMTP_MAILDIR="$work/smtp" RELAY_DIR="$work/relay" SMTP_TLS_KEY="$work/key.pem" SMTP_TLS_CERT="$work/cert.pem"
 export DROPBOX_STANDIN_ROOT="$work/dropbox"
 export AWS_ENDPOINT_URL_S3="http://127.0.0.1:$S3_PORT" S3_PROXY="http://127.0.0.1:$S3_PORT" RELAY_PROXY="http://127.0.0.1:$RELAY_PORT"
-node stubs/node_modules/s3rver/bin/s3rver.js -d "$work/s3" -a 127.0.0.1 -p "$S3_PORT" --silent & pids+=($!)
+S3_DIR="$work/s3" node stubs/s3-server.js & pids+=($!)
 node stubs/smtp-server.js & pids+=($!)
 node stubs/mail-relay.js & pids+=($!)
 for port in $S3_PORT $SMTP_PORT $SMTPS_PORT $RELAY_PORT; do

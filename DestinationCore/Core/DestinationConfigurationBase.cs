@@ -10,7 +10,7 @@ namespace Net.Tortevik.Destination.Core
     /// </summary>
     public abstract class DestinationConfigurationBase : IDestinationConfiguration
     {
-        private IConfigurationInfo<IDestinationConfiguration> _configurationInfo;
+        private readonly IConfigurationInfo<IDestinationConfiguration> _configurationInfo;
         private IJobDescription _jobDescription;
         private DefaultBackupKeepInfo _keepInfo;
         private string _title;
@@ -20,9 +20,14 @@ namespace Net.Tortevik.Destination.Core
         {
         }
 
+        /// <summary>
+        /// The configuration info is made here, so it follows the configuration before anything
+        /// else that listens to it.
+        /// </summary>
         protected DestinationConfigurationBase(Guid destinationId)
         {
             DestinationId = destinationId;
+            _configurationInfo = DoCreateConfigurationInfo();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -49,7 +54,7 @@ namespace Net.Tortevik.Destination.Core
         [XmlIgnore]
         public IConfigurationInfo<IDestinationConfiguration> ConfigurationInfo
         {
-            get { return _configurationInfo ?? (_configurationInfo = DoCreateConfigurationInfo()); }
+            get { return _configurationInfo; }
         }
 
         [XmlIgnore]
