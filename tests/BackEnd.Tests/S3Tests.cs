@@ -250,8 +250,11 @@ namespace BackEnd.Tests
         public void DestinationTest_UploadsAndDeletesATemporaryFile_OrReportsTheCode()
         {
             var destination = Configuration(NewBucket()).CreateDestination();
+            FileInfo uploaded = null;
+            ((S3DestinationFiles)destination.Files).UploadComplete += (sender, e) => uploaded = e.File;
             destination.Test.Run();
             Assert.Equal("Test was successful.", destination.Test.Result.Message);
+            Assert.False(File.Exists(uploaded.FullName));
             Assert.Empty(destination.Files.Search(string.Empty, null));
             Assert.False(destination.Connection.IsActive);
 
