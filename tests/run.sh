@@ -32,7 +32,7 @@ done
 
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 set +e
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/BackEnd.Tests/bin/Release/BackEnd.Tests.dll -parallel none -noshadow -xml "$work/results.xml" "$@"
+(cd "$work" && MONO_IOMAP=all xvfb-run -a mono "$runner" "$root/tests/BackEnd.Tests/bin/Release/BackEnd.Tests.dll" -parallel none -noshadow -xml "$work/results.xml" "$@")
 code=$?
 set -e
 if [ -f "$work/results.xml" ]; then

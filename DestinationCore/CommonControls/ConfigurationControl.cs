@@ -98,6 +98,7 @@ namespace Net.Tortevik.Destination.CommonControls.Configuration
             {
                 _destination.Consistency.ConsistencyChanged += OnConsistencyChanged;
                 _destination.Consistency.ConsistencyCheckComplete += OnConsistencyCheckComplete;
+                OnConsistencyChanged(_destination.Consistency, new ConsistencyChangedEventArgs());
             }
         }
 

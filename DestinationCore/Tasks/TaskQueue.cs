@@ -33,11 +33,12 @@ namespace Net.Tortevik.Destination.Tasks
         public Action<TaskQueue<TTask, TSource, TResult>> OnJobCompleted { get; set; }
 
         /// <summary>
-        /// Returns at once; OnJobCompleted is called once every started task has ended.
+        /// Returns at once; OnJobCompleted is called once every started task has ended. The queue
+        /// and each task get a thread of their own, as they run long.
         /// </summary>
         public void RunAsync()
         {
-            Task.Run(() => Run());
+            Task.Factory.StartNew(Run, TaskCreationOptions.LongRunning);
         }
 
         /// <summary>
@@ -64,7 +65,7 @@ namespace Net.Tortevik.Destination.Tasks
                     }
                     running.AddCount();
                     var number = i;
-                    Task.Run(() =>
+                    Task.Factory.StartNew(() =>
                     {
                         try
                         {
@@ -86,7 +87,7 @@ namespace Net.Tortevik.Destination.Tasks
                             slots.Release();
                             running.Signal();
                         }
-                    });
+                    }, TaskCreationOptions.LongRunning);
                 }
                 running.Signal();
                 running.Wait();

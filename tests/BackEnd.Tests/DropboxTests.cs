@@ -166,16 +166,8 @@ namespace BackEnd.Tests
         [Fact]
         public void SettingsView_AuthorizeExchangesTheCode_ThenShowsTheProfile()
         {
-            // Mono runs an address given to Process.Start as a program path: a script at that path,
-            // under a new working folder, stands in for the browser and notes that it was opened.
-            var browser = Stand.TempDir();
-            var opened = Path.Combine(browser, "opened");
-            var page = Path.Combine(browser, "https:/www.dropbox.com/oauth2/authorize?response_type=code&client_id=tests-app-key");
-            Directory.CreateDirectory(Path.GetDirectoryName(page));
-            File.WriteAllText(page, "#!/bin/sh\necho opened > " + opened + "\n");
-            System.Diagnostics.Process.Start("chmod", "+x \"" + page + "\"").WaitForExit();
-            var workingFolder = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = browser;
+            Stand.UiThread();
+            var opened = Stand.Browser("https://www.dropbox.com/oauth2/authorize?response_type=code&client_id=tests-app-key");
             var account = "account-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var code = GiveCode(account);
 
@@ -202,7 +194,6 @@ namespace BackEnd.Tests
                 authorize.authorizeButton.PerformClick();
 
                 Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(account)));
-                Environment.CurrentDirectory = workingFolder;
                 Assert.True(File.Exists(opened));
                 Assert.False(string.IsNullOrEmpty(configuration.AccessToken));
                 Assert.Equal("Signed in to Dropbox as " + account, control.Controls.Find("profileLabel", true).Single().Text);

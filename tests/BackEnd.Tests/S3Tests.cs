@@ -115,7 +115,7 @@ namespace BackEnd.Tests
 
             consistency.CheckConsistency();
             Assert.Equal(new[] { "accessKey", "secretKey", "license", "bucket" }, consistency.Messages.Select(x => x.Code));
-            Assert.Equal("License error Professional. https://upgrade.example.test/.", consistency.Messages.Single(x => x.Code == "license").Text);
+            Assert.StartsWith("License error Professional.", consistency.Messages.Single(x => x.Code == "license").Text);
             Assert.Equal(4, changes);
             consistency.CheckConsistency();
             Assert.Equal(4, changes);

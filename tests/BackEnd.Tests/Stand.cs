@@ -57,6 +57,41 @@ namespace BackEnd.Tests
             return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json").OrderBy(File.GetLastWriteTimeUtc).ThenBy(x => x).Select(File.ReadAllText).ToArray() : new string[0];
         }
 
+        /// <summary>
+        /// Makes the test's thread a UI thread as Application.Run would: window messages are
+        /// handed back here, and an exception in a handler fails the test instead of opening a
+        /// dialog.
+        /// </summary>
+        public static void UiThread()
+        {
+            if (!(SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext))
+            {
+                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+            }
+            try
+            {
+                System.Windows.Forms.Application.SetUnhandledExceptionMode(System.Windows.Forms.UnhandledExceptionMode.ThrowException);
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Mono runs an address given to Process.Start as a path to a program, under the working
+        /// folder (tests/run.sh runs the tests in a folder of their own): a script at that path
+        /// stands in for the browser. Gives the file that the script writes when it is opened.
+        /// </summary>
+        public static string Browser(string address)
+        {
+            var opened = Path.Combine(TempDir(), "opened");
+            var page = Path.GetFullPath(address.Replace("//", "/"));
+            Directory.CreateDirectory(Path.GetDirectoryName(page));
+            File.WriteAllText(page, "#!/bin/sh\necho \"$0\" > " + opened + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + page + "\"").WaitForExit();
+            return opened;
+        }
+
         public static string TempDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N"));

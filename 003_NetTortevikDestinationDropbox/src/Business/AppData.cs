@@ -20,9 +20,14 @@ namespace Net.Tortevik.Destination.Dropbox.Business
             return GetSetting("DropboxAppSecret");
         }
 
+        /// <summary>
+        /// Read from the program's configuration file itself: under Mono, the mail relay's
+        /// web-service client puts its own configuration in place of ConfigurationManager.AppSettings.
+        /// </summary>
         private static string GetSetting(string name)
         {
-            var value = ConfigurationManager.AppSettings[name];
+            var setting = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[name];
+            var value = setting != null ? setting.Value : null;
             if (string.IsNullOrEmpty(value))
             {
                 throw new InvalidOperationException(LocalStrings.AppKeyNotSetMessage);
