@@ -81,150 +81,154 @@ namespace BackEnd.Tests
         [Fact]
         public void SelectForm_TilesLicenceGateUpgradeTrialStatusAndOk()
         {
-            Stand.UiThread();
-            var opened = Stand.Browser("https://upgrade.example.test/buy");
-            var job = new JobDescription { ExecutionMode = ApplicationExecutionMode.RequireLicense, UpgradeUrl = "https://upgrade.example.test/buy", ProductName = "Backup Tests" };
-            Destinations.GetJobDescription = () => job;
-            try
+            Stand.OnUiThread(() =>
             {
-                using (var form = new DestinationSelectForm { LicenseLevel = 0, UpgradeUrl = job.UpgradeUrl })
+                var opened = Stand.Browser("https://upgrade.example.test/buy");
+                var job = new JobDescription { ExecutionMode = ApplicationExecutionMode.RequireLicense, UpgradeUrl = "https://upgrade.example.test/buy", ProductName = "Backup Tests" };
+                Destinations.GetJobDescription = () => job;
+                try
                 {
-                    var created = new List<IDestinationConfiguration>();
-                    var trials = new List<DestinationMetaData>();
-                    form.CreateConfiguration += (sender, e) => created.Add(e.Configuration);
-                    form.RequestTrialMode += (sender, e) => trials.Add(e.DestinationMeta);
-                    form.Show();
-                    Application.DoEvents();
+                    using (var form = new DestinationSelectForm { LicenseLevel = 0, UpgradeUrl = job.UpgradeUrl })
+                    {
+                        var created = new List<IDestinationConfiguration>();
+                        var trials = new List<DestinationMetaData>();
+                        form.CreateConfiguration += (sender, e) => created.Add(e.Configuration);
+                        form.RequestTrialMode += (sender, e) => trials.Add(e.DestinationMeta);
+                        form.Show();
+                        Application.DoEvents();
 
-                    var tiles = All(form).OfType<DestinationSelectItemControl>().ToList();
-                    Assert.Equal(Destinations.Items.Select(x => x.ConfigurationKey), tiles.Select(x => x.DestinationMeta.ConfigurationKey));
-                    var s3Tile = tiles.Single(x => x.DestinationMeta.ConfigurationKey == "AmazonS3");
-                    var s3Meta = Find<DestinationMetaControl>(s3Tile);
-                    Assert.True(s3Meta.UpgradeLinkLabel.Visible);
-                    Assert.Equal("Professional version or above", s3Meta.UpgradeLinkLabel.Text);
+                        var tiles = All(form).OfType<DestinationSelectItemControl>().ToList();
+                        Assert.Equal(Destinations.Items.Select(x => x.ConfigurationKey), tiles.Select(x => x.DestinationMeta.ConfigurationKey));
+                        var s3Tile = tiles.Single(x => x.DestinationMeta.ConfigurationKey == "AmazonS3");
+                        var s3Meta = Find<DestinationMetaControl>(s3Tile);
+                        Assert.True(s3Meta.UpgradeLinkLabel.Visible);
+                        Assert.Equal("Professional version or above", s3Meta.UpgradeLinkLabel.Text);
 
-                    Raise(s3Tile, "OnClick", EventArgs.Empty);
-                    Assert.Empty(created);
-                    ClickLink(s3Meta.SetTrialLinkLabel);
-                    Assert.Same(s3Tile.DestinationMeta, trials.Single());
-                    ClickLink(s3Meta.UpgradeLinkLabel);
-                    Stand.WaitFor(() => File.Exists(opened));
+                        Raise(s3Tile, "OnClick", EventArgs.Empty);
+                        Assert.Empty(created);
+                        ClickLink(s3Meta.SetTrialLinkLabel);
+                        Assert.Same(s3Tile.DestinationMeta, trials.Single());
+                        ClickLink(s3Meta.UpgradeLinkLabel);
+                        Stand.WaitFor(() => File.Exists(opened), "the upgrade page");
 
-                    job.ExecutionMode = ApplicationExecutionMode.Backup;
-                    Assert.False(s3Meta.UpgradeLinkLabel.Visible);
-                    job.ExecutionMode = ApplicationExecutionMode.Trial;
-                    var dropboxTile = tiles.Single(x => x.DestinationMeta.ConfigurationKey == "Dropbox");
-                    Raise(dropboxTile, "OnClick", EventArgs.Empty);
+                        job.ExecutionMode = ApplicationExecutionMode.Backup;
+                        Assert.False(s3Meta.UpgradeLinkLabel.Visible);
+                        job.ExecutionMode = ApplicationExecutionMode.Trial;
+                        var dropboxTile = tiles.Single(x => x.DestinationMeta.ConfigurationKey == "Dropbox");
+                        Raise(dropboxTile, "OnClick", EventArgs.Empty);
 
-                    var configuration = (DropboxDestinationConfiguration)created.Single();
-                    Assert.Equal("Dropbox", form.Text);
-                    var configurationControl = Find<ConfigurationControl>(form);
-                    Assert.Same(configuration, configurationControl.Configuration);
-                    var status = (StatusStrip)form.Controls.Find("statusStrip1", true).Single();
-                    var warning = status.Items["warningStatusLabel"];
-                    Stand.WaitFor(() => warning.Text == "Access to Dropbox is not authorized. Click Authorize to sign in");
+                        var configuration = (DropboxDestinationConfiguration)created.Single();
+                        Assert.Equal("Dropbox", form.Text);
+                        var configurationControl = Find<ConfigurationControl>(form);
+                        Assert.Same(configuration, configurationControl.Configuration);
+                        var status = (StatusStrip)form.Controls.Find("statusStrip1", true).Single();
+                        var warning = status.Items["warningStatusLabel"];
+                        Stand.WaitFor(() => warning.Text == "Access to Dropbox is not authorized. Click Authorize to sign in", "the consistency message");
 
-                    configurationControl.testButton.PerformClick();
-                    Stand.WaitFor(() => warning.Text.StartsWith("Dropbox destination error."));
+                        configurationControl.testButton.PerformClick();
+                        Stand.WaitFor(() => warning.Text.StartsWith("Dropbox destination error."), "the test result");
 
-                    configurationControl.okButton.PerformClick();
-                    Assert.Equal(DialogResult.OK, form.DialogResult);
-                    Assert.Same(configuration, form.Configuration);
+                        configurationControl.okButton.PerformClick();
+                        Assert.Equal(DialogResult.OK, form.DialogResult);
+                        Assert.Same(configuration, form.Configuration);
 
-                    Raise(form, "OnKeyUp", new KeyEventArgs(Keys.Escape));
-                    Assert.False(form.Visible);
+                        Raise(form, "OnKeyUp", new KeyEventArgs(Keys.Escape));
+                        Assert.False(form.Visible);
+                    }
                 }
-            }
-            finally
-            {
-                Destinations.GetJobDescription = null;
-            }
+                finally
+                {
+                    Destinations.GetJobDescription = null;
+                }
+            });
         }
 
         [Fact]
         public void DestinationList_LoadAddMoveReplaceRemoveClearAndPlaceholder()
         {
-            Stand.UiThread();
-            var s3 = new S3DestinationConfiguration { Bucket = "first", KeepInfo = new DefaultBackupKeepInfo(), JobDescription = new JobDescription() };
-            var dropbox = new DropboxDestinationConfiguration { Path = "backups", KeepInfo = new DefaultBackupKeepInfo(), JobDescription = new JobDescription() };
-            using (var form = new Form())
+            Stand.OnUiThread(() =>
             {
-                var list = new DestinationListControl { Dock = DockStyle.Fill };
-                form.Controls.Add(list);
-                form.Show();
-                var addClicks = 0;
-                var added = new List<IBackupDestination>();
-                var deleted = new List<IBackupDestination>();
-                var changed = new List<IBackupDestination>();
-                list.ClickAddDestination += (sender, e) => addClicks++;
-                list.AddDestination += (sender, e) => added.Add(e.Destination);
-                list.DeleteDestination += (sender, e) => deleted.Add(e.Destination);
-                list.ChangeDestinationConfiguration += (sender, e) => changed.Add(e.Destination);
-                Func<IEnumerable<DestinationItemControl>> rows = () => All(list).OfType<DestinationItemControl>();
-
-                ClickLink(Find<LinkLabel>(list, "addLinkLabel"));
-                Assert.Equal(1, addClicks);
-
-                list.LoadFromConfigurations(new IDestinationConfiguration[] { s3, dropbox });
-                Assert.Equal(new IDestinationConfiguration[] { s3, dropbox }, list.ToConfigurationList());
-                Assert.Equal(list.Destinations, rows().Select(x => x.Destination));
-                Assert.Equal(list.Destinations, added);
-                Assert.Empty(All(list).OfType<EmptyDestinationListControl>());
-
-                list.LicenseLevel = 1;
-                Assert.All(rows(), x => Assert.Equal(1, x.LicenseLevel));
-                Assert.True(Find<Label>(rows().First(), "licenseLabel").Visible);
-                list.LicenseLevel = 2;
-                Assert.False(Find<Label>(rows().First(), "licenseLabel").Visible);
-
-                var destinations = list.Destinations;
-                var first = destinations[0];
-                destinations.RaiseListChangedEvents = false;
-                destinations.RemoveAt(0);
-                destinations.Add(first);
-                destinations.RaiseListChangedEvents = true;
-                Raise(destinations, "OnListChanged", new ListChangedEventArgs(ListChangedType.ItemMoved, 1, 0));
-                Assert.Equal(destinations, rows().Select(x => x.Destination));
-
-                var s3Row = rows().Last();
-                using (Answer(dialog =>
+                var s3 = new S3DestinationConfiguration { Bucket = "first", KeepInfo = new DefaultBackupKeepInfo(), JobDescription = new JobDescription() };
+                var dropbox = new DropboxDestinationConfiguration { Path = "backups", KeepInfo = new DefaultBackupKeepInfo(), JobDescription = new JobDescription() };
+                using (var form = new Form())
                 {
-                    var view = All(dialog).OfType<ConfigurationControl>().FirstOrDefault();
-                    if (view == null) return false;
-                    Find<TextBox>(view, "bucketTextBox").Text = "edited";
-                    view.okButton.PerformClick();
-                    return true;
-                }))
-                {
-                    Find<Button>(s3Row, "settingsButton").PerformClick();
-                }
-                var replaced = (S3DestinationConfiguration)destinations[1].Configuration;
-                Assert.Equal("edited", replaced.Bucket);
-                Assert.Equal("first", s3.Bucket);
-                Assert.Same(destinations[1], changed.Single());
-                Assert.Same(destinations[1], s3Row.Destination);
+                    var list = new DestinationListControl { Dock = DockStyle.Fill };
+                    form.Controls.Add(list);
+                    form.Show();
+                    var addClicks = 0;
+                    var added = new List<IBackupDestination>();
+                    var deleted = new List<IBackupDestination>();
+                    var changed = new List<IBackupDestination>();
+                    list.ClickAddDestination += (sender, e) => addClicks++;
+                    list.AddDestination += (sender, e) => added.Add(e.Destination);
+                    list.DeleteDestination += (sender, e) => deleted.Add(e.Destination);
+                    list.ChangeDestinationConfiguration += (sender, e) => changed.Add(e.Destination);
+                    Func<IEnumerable<DestinationItemControl>> rows = () => All(list).OfType<DestinationItemControl>();
 
-                list.IsConfirmationRemove = true;
-                foreach (var answer in new[] { "No", "Yes" })
-                {
+                    ClickLink(Find<LinkLabel>(list, "addLinkLabel"));
+                    Assert.Equal(1, addClicks);
+
+                    list.LoadFromConfigurations(new IDestinationConfiguration[] { s3, dropbox });
+                    Assert.Equal(new IDestinationConfiguration[] { s3, dropbox }, list.ToConfigurationList());
+                    Assert.Equal(list.Destinations, rows().Select(x => x.Destination));
+                    Assert.Equal(list.Destinations, added);
+                    Assert.Empty(All(list).OfType<EmptyDestinationListControl>());
+
+                    list.LicenseLevel = 1;
+                    Assert.All(rows(), x => Assert.Equal(1, x.LicenseLevel));
+                    Assert.True(Find<Label>(rows().First(), "licenseLabel").Visible);
+                    list.LicenseLevel = 2;
+                    Assert.False(Find<Label>(rows().First(), "licenseLabel").Visible);
+
+                    var destinations = list.Destinations;
+                    var first = destinations[0];
+                    destinations.RaiseListChangedEvents = false;
+                    destinations.RemoveAt(0);
+                    destinations.Add(first);
+                    destinations.RaiseListChangedEvents = true;
+                    Raise(destinations, "OnListChanged", new ListChangedEventArgs(ListChangedType.ItemMoved, 1, 0));
+                    Assert.Equal(destinations, rows().Select(x => x.Destination));
+
+                    var s3Row = rows().Last();
                     using (Answer(dialog =>
                     {
-                        var button = All(dialog).OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == answer);
-                        if (button == null) return false;
-                        button.PerformClick();
+                        var view = All(dialog).OfType<ConfigurationControl>().FirstOrDefault();
+                        if (view == null) return false;
+                        Find<TextBox>(view, "bucketTextBox").Text = "edited";
+                        view.okButton.PerformClick();
                         return true;
                     }))
                     {
-                        Find<Button>(s3Row, "removeButton").PerformClick();
+                        Find<Button>(s3Row, "settingsButton").PerformClick();
                     }
-                }
-                Assert.Same(s3Row.Destination, deleted.Single());
-                Assert.Single(destinations);
+                    var replaced = (S3DestinationConfiguration)destinations[1].Configuration;
+                    Assert.Equal("edited", replaced.Bucket);
+                    Assert.Equal("first", s3.Bucket);
+                    Assert.Same(destinations[1], changed.Single());
+                    Assert.Same(destinations[1], s3Row.Destination);
 
-                destinations.Clear();
-                Assert.Empty(rows());
-                Assert.Single(All(list).OfType<EmptyDestinationListControl>());
-            }
+                    list.IsConfirmationRemove = true;
+                    foreach (var answer in new[] { "No", "Yes" })
+                    {
+                        using (Answer(dialog =>
+                        {
+                            var button = All(dialog).OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == answer);
+                            if (button == null) return false;
+                            button.PerformClick();
+                            return true;
+                        }))
+                        {
+                            Find<Button>(s3Row, "removeButton").PerformClick();
+                        }
+                    }
+                    Assert.Same(s3Row.Destination, deleted.Single());
+                    Assert.Single(destinations);
+
+                    destinations.Clear();
+                    Assert.Empty(rows());
+                    Assert.Single(All(list).OfType<EmptyDestinationListControl>());
+                }
+            });
         }
     }
 }

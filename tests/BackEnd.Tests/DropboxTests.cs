@@ -77,23 +77,26 @@ namespace BackEnd.Tests
         [Fact]
         public void Text_ShowsAccountAndFolder_TheErrorHintForARefusedToken_OrNotSet()
         {
-            string account;
-            var token = NewToken(out account);
-            var destination = Configuration(token, "backups").CreateDestination();
-            Stand.WaitFor(() => !destination.IsBusy);
-            Assert.Equal("Dropbox: " + account + ": /backups", destination.Text);
+            Stand.OnUiThread(() =>
+            {
+                string account;
+                var token = NewToken(out account);
+                var destination = Configuration(token, "backups").CreateDestination();
+                Stand.WaitFor(() => !destination.IsBusy);
+                Assert.Equal("Dropbox: " + account + ": /backups", destination.Text);
 
-            var refused = Configuration("refused-token").CreateDestination();
-            Stand.WaitFor(() => !refused.IsBusy);
-            Assert.Equal("Cannot connect to Dropbox. See the error for details", refused.Text);
-            Assert.Contains(refused.Consistency.Messages, x => x.Code == "text:error:local-dst" && x.Text.Contains("invalid_access_token"));
+                var refused = Configuration("refused-token").CreateDestination();
+                Stand.WaitFor(() => !refused.IsBusy);
+                Assert.Equal("Cannot connect to Dropbox. See the error for details", refused.Text);
+                Assert.Contains(refused.Consistency.Messages, x => x.Code == "text:error:local-dst" && x.Text.Contains("invalid_access_token"));
 
-            var notSet = Configuration(null);
-            var later = notSet.CreateDestination();
-            Stand.WaitFor(() => !later.IsBusy);
-            Assert.Equal("Dropbox is not authorized", later.Text);
-            notSet.AccessToken = token;
-            Stand.WaitFor(() => later.Text == "Dropbox: " + account + ": /");
+                var notSet = Configuration(null);
+                var later = notSet.CreateDestination();
+                Stand.WaitFor(() => !later.IsBusy);
+                Assert.Equal("Dropbox is not authorized", later.Text);
+                notSet.AccessToken = token;
+                Stand.WaitFor(() => later.Text == "Dropbox: " + account + ": /");
+            });
         }
 
         [Fact]
@@ -166,48 +169,50 @@ namespace BackEnd.Tests
         [Fact]
         public void SettingsView_AuthorizeExchangesTheCode_ThenShowsTheProfile()
         {
-            Stand.UiThread();
-            var opened = Stand.Browser("https://www.dropbox.com/oauth2/authorize?response_type=code&client_id=tests-app-key");
-            var account = "account-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var code = GiveCode(account);
-
-            var configuration = Configuration(null, "backups");
-            using (var form = new Form())
-            using (var timer = new Timer { Interval = 100 })
+            Stand.OnUiThread(() =>
             {
-                var control = new DropboxConfigurationControl();
-                form.Controls.Add(control);
-                control.Configuration = configuration;
-                form.Show();
-                Assert.Same(configuration.KeepInfo, ((CleanupConfigControl)control.Controls.Find("cleanupConfigControl1", true).Single()).KeepInfo);
-                var authorize = (AuthorizeControl)control.Controls.Find("AuthorizeControl", true).Single();
-                Assert.True(authorize.Visible);
+                var opened = Stand.Browser("https://www.dropbox.com/oauth2/authorize?response_type=code&client_id=tests-app-key");
+                var account = "account-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                var code = GiveCode(account);
 
-                timer.Tick += (sender, e) =>
+                var configuration = Configuration(null, "backups");
+                using (var form = new Form())
+                using (var timer = new Timer { Interval = 100 })
                 {
-                    var dialog = Application.OpenForms.OfType<AuthCodeForm>().FirstOrDefault();
-                    if (dialog == null) return;
-                    dialog.Controls.Find("codeTextBox", true).Single().Text = code;
-                    dialog.DialogResult = DialogResult.OK;
-                };
-                timer.Start();
-                authorize.authorizeButton.PerformClick();
+                    var control = new DropboxConfigurationControl();
+                    form.Controls.Add(control);
+                    control.Configuration = configuration;
+                    form.Show();
+                    Assert.Same(configuration.KeepInfo, ((CleanupConfigControl)control.Controls.Find("cleanupConfigControl1", true).Single()).KeepInfo);
+                    var authorize = (AuthorizeControl)control.Controls.Find("AuthorizeControl", true).Single();
+                    Assert.True(authorize.Visible);
 
-                Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(account)));
-                Assert.True(File.Exists(opened));
-                Assert.False(string.IsNullOrEmpty(configuration.AccessToken));
-                Assert.Equal("Signed in to Dropbox as " + account, control.Controls.Find("profileLabel", true).Single().Text);
-            }
+                    timer.Tick += (sender, e) =>
+                    {
+                        var dialog = Application.OpenForms.OfType<AuthCodeForm>().FirstOrDefault();
+                        if (dialog == null) return;
+                        dialog.Controls.Find("codeTextBox", true).Single().Text = code;
+                        dialog.DialogResult = DialogResult.OK;
+                    };
+                    timer.Start();
+                    authorize.authorizeButton.PerformClick();
 
-            using (var form = new Form())
-            {
-                var control = new DropboxConfigurationControl();
-                form.Controls.Add(control);
-                control.Configuration = Configuration(configuration.AccessToken);
-                form.Show();
-                Assert.Empty(control.Controls.Find("AuthorizeControl", true));
-                Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(account)));
-            }
+                    Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(account)));
+                    Assert.True(File.Exists(opened));
+                    Assert.False(string.IsNullOrEmpty(configuration.AccessToken));
+                    Assert.Equal("Signed in to Dropbox as " + account, control.Controls.Find("profileLabel", true).Single().Text);
+                }
+
+                using (var form = new Form())
+                {
+                    var control = new DropboxConfigurationControl();
+                    form.Controls.Add(control);
+                    control.Configuration = Configuration(configuration.AccessToken);
+                    form.Show();
+                    Assert.Empty(control.Controls.Find("AuthorizeControl", true));
+                    Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(account)));
+                }
+            });
         }
     }
 }

@@ -247,6 +247,21 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void Search_FollowsThePagingMarkersPastOnePage()
+        {
+            var configuration = Configuration(NewBucket());
+            var destination = configuration.CreateDestination();
+            var client = Client(destination);
+            System.Threading.Tasks.Parallel.For(0, 1001, new System.Threading.Tasks.ParallelOptions { MaxDegreeOfParallelism = 8 },
+                i => client.PutObject(new PutObjectRequest { BucketName = configuration.Bucket, Key = "many/" + i.ToString("D4") + ".bak", ContentBody = "x" }));
+
+            var found = destination.Files.Search("many", "*.bak");
+
+            Assert.Equal(1001, found.Length);
+            Assert.Equal("1000.bak", found.Last().Name);
+        }
+
+        [Fact]
         public void DestinationTest_UploadsAndDeletesATemporaryFile_OrReportsTheCode()
         {
             var destination = Configuration(NewBucket()).CreateDestination();

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -37,12 +39,12 @@ namespace BackEnd.Tests
         /// <summary>
         /// Waits for a condition that another thread brings about.
         /// </summary>
-        public static void WaitFor(Func<bool> condition, int seconds = 20)
+        public static void WaitFor(Func<bool> condition, string what = "the condition", int seconds = 20)
         {
             var end = DateTime.Now.AddSeconds(seconds);
             while (!condition())
             {
-                Assert.True(DateTime.Now < end, "timed out");
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(20);
             }
@@ -58,22 +60,57 @@ namespace BackEnd.Tests
         }
 
         /// <summary>
-        /// Makes the test's thread a UI thread as Application.Run would: window messages are
-        /// handed back here, and an exception in a handler fails the test instead of opening a
-        /// dialog.
+        /// Windows Forms under Mono hands what workers post back to the first thread that used
+        /// it, so every test that shows windows or waits for a worker runs on this one thread.
         /// </summary>
-        public static void UiThread()
+        private static readonly BlockingCollection<Action> UiWork = new BlockingCollection<Action>();
+
+        static Stand()
         {
-            if (!(SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext))
-            {
-                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
-            }
-            try
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
             {
                 System.Windows.Forms.Application.SetUnhandledExceptionMode(System.Windows.Forms.UnhandledExceptionMode.ThrowException);
-            }
-            catch (InvalidOperationException)
+                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                ready.Set();
+                foreach (var work in UiWork.GetConsumingEnumerable())
+                {
+                    work();
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+        }
+
+        /// <summary>
+        /// Runs a test on the UI thread, as the program's own UI thread would run it.
+        /// </summary>
+        public static void OnUiThread(Action test)
+        {
+            ExceptionDispatchInfo error = null;
+            using (var done = new ManualResetEventSlim())
             {
+                UiWork.Add(() =>
+                {
+                    try
+                    {
+                        test();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ExceptionDispatchInfo.Capture(ex);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
+            if (error != null)
+            {
+                error.Throw();
             }
         }
 
