@@ -20,7 +20,7 @@ namespace DestinationsProvider.Controls
             layout.Controls.Add(new Label { Text = "No destinations yet.", AutoSize = true });
             layout.Controls.Add(addLinkLabel);
             Controls.Add(layout);
-            Height = 50;
+            MinimumSize = new System.Drawing.Size(250, 50);
         }
 
         public event EventHandler<EventArgs> ClickAddDestination;
