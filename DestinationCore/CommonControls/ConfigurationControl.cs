@@ -119,13 +119,21 @@ namespace Net.Tortevik.Destination.CommonControls.Configuration
             if (handler != null) handler(sender, e);
         }
 
-        private void OnOkClick(object sender, EventArgs e)
+        /// <summary>
+        /// Has the configuration's own view write what it shows into the configuration.
+        /// </summary>
+        private void UpdateConfiguration()
         {
             var view = _view as IConfigurationControl;
             if (view != null)
             {
                 view.UpdateConfiguration();
             }
+        }
+
+        private void OnOkClick(object sender, EventArgs e)
+        {
+            UpdateConfiguration();
             var handler = ConfirmConfiguration;
             if (handler != null) handler(this, EventArgs.Empty);
         }
@@ -136,11 +144,7 @@ namespace Net.Tortevik.Destination.CommonControls.Configuration
         /// </summary>
         public void RunTest()
         {
-            var view = _view as IConfigurationControl;
-            if (view != null)
-            {
-                view.UpdateConfiguration();
-            }
+            UpdateConfiguration();
             var test = _destination.Test;
             var worker = new BackgroundWorker { WorkerSupportsCancellation = true };
             worker.DoWork += (sender, e) =>

@@ -50,8 +50,6 @@ namespace DestinationsProvider.Controls
                 {
                     _destination.PropertyChanged += OnDestinationChanged;
                     _destination.Consistency.ConsistencyChanged += OnDestinationChanged;
-                    var meta = global::DestinationsProvider.Destinations.FindMetaData(_destination.Configuration);
-                    _picture.Image = meta != null ? meta.GetPicture() : null;
                     _destination.Consistency.CheckConsistencyAsync();
                 }
                 UpdateView();
@@ -87,8 +85,8 @@ namespace DestinationsProvider.Controls
         }
 
         /// <summary>
-        /// Text, status image (warning with consistency messages, clear while not set, else ok)
-        /// and, above the licence level, the version it needs.
+        /// Picture, text, status image (warning with consistency messages, clear while not set,
+        /// else ok) and, above the licence level, the version it needs.
         /// </summary>
         private void UpdateView()
         {
@@ -100,6 +98,7 @@ namespace DestinationsProvider.Controls
             _statusPicture.Image = _destination.Consistency.Messages.Any() ? Images.settings_warning_24
                 : !_destination.Configuration.ConfigurationInfo.IsSet ? Images.settings_clear_24 : Images.settings_ok_24;
             var meta = global::DestinationsProvider.Destinations.FindMetaData(_destination.Configuration);
+            _picture.Image = meta != null ? meta.GetPicture() : null;
             _licenseLabel.Visible = meta != null && meta.LicenseLevel > _licenseLevel;
             _licenseLabel.Text = meta != null ? string.Format(Strings.AvailableVersion0Message, LicenseProvider.GetLicenseName(meta.LicenseLevel)) : string.Empty;
         }
