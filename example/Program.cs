@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using DestinationsProvider;
 using DestinationsProvider.Controls;
@@ -28,6 +29,12 @@ namespace Example
             if (args.Length == 0)
             {
                 Application.EnableVisualStyles();
+                // The parts leave a failure in a window's handler to the loading program: show it
+                // and keep running.
+                Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+                Application.ThreadException += (sender, e) => MessageBox.Show(Net.Tortevik.Destination.Utils.ExceptionTool.GetFullMessage(e.Exception), Job.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new PostedFailureContext());
                 Application.Run(new MainForm(Job));
                 return 0;
             }
@@ -153,6 +160,40 @@ namespace Example
                 AddressFrom = Value(values, "From"),
                 AddressTo = Value(values, "To")
             };
+        }
+    }
+
+    /// <summary>
+    /// Mono keeps a failure of a call posted to the UI thread (a worker's completion) to itself;
+    /// this hands it to Application.ThreadException, as the framework does.
+    /// </summary>
+    class PostedFailureContext : SynchronizationContext
+    {
+        private readonly SynchronizationContext _context = new WindowsFormsSynchronizationContext();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            _context.Post(x =>
+            {
+                try
+                {
+                    d(x);
+                }
+                catch (Exception ex)
+                {
+                    Application.OnThreadException(ex);
+                }
+            }, state);
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            _context.Send(d, state);
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
         }
     }
 

@@ -4,10 +4,16 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 root=$(pwd)
 
-if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v openssl >/dev/null || ! command -v node >/dev/null; then
+packages=()
+command -v mono >/dev/null || packages+=(mono-runtime mono-devel libmono-system-windows-forms4.0-cil libmono-system-web-services4.0-cil)
+command -v xvfb-run >/dev/null || packages+=(xvfb)
+command -v openssl >/dev/null || packages+=(openssl)
+command -v node >/dev/null || packages+=(nodejs)
+command -v npm >/dev/null || packages+=(npm)
+if [ ${#packages[@]} -gt 0 ]; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update
-  apt-get install -y mono-runtime mono-devel libmono-system-windows-forms4.0-cil libmono-system-web-services4.0-cil xvfb openssl nodejs npm
+  apt-get install -y "${packages[@]}"
 fi
 (cd stubs && npm ci --no-audit --no-fund)
 dotnet build Backend.slnx -c Release

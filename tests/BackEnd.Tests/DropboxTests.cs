@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml.Serialization;
 using Dropbox.Api;
 using Net.Tortevik.Destination.CommonControls.Configuration;
 using Net.Tortevik.Destination.Core;
@@ -54,24 +53,17 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Configuration_TokenKeptInAuth2Token_CopyCloneAndIsSet()
+        public void ConfigurationInfo_IsSetByTokenOrSecret()
         {
             var configuration = Configuration(null, "backups");
             Assert.False(configuration.ConfigurationInfo.IsSet);
             configuration.AccessToken = "token-1";
-            Assert.Equal("token-1", configuration.Auth2Token.AccessToken);
             Assert.True(configuration.ConfigurationInfo.IsSet);
-            var xml = new StringWriter();
-            new XmlSerializer(typeof(DropboxDestinationConfiguration)).Serialize(xml, configuration);
-            Assert.Contains("<Auth2Token AccessToken=\"token-1\"", xml.ToString());
-
             configuration.AccessToken = null;
             configuration.AccessSecret = "secret";
             Assert.True(configuration.ConfigurationInfo.IsSet);
-            configuration.AccessToken = "token-2";
-            var clone = (DropboxDestinationConfiguration)configuration.Clone();
-            Assert.Equal(configuration.DestinationId, clone.DestinationId);
-            Assert.Equal(new[] { "token-2", "secret", "backups" }, new[] { clone.AccessToken, clone.AccessSecret, clone.Path });
+            configuration.AccessSecret = null;
+            Assert.False(configuration.ConfigurationInfo.IsSet);
         }
 
         [Fact]

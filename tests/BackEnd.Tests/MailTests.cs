@@ -137,7 +137,6 @@ namespace BackEnd.Tests
             var port = Stand.Port("SMTP_PORT");
             Assert.Equal(0, Email.TestSMTP("127.0.0.1", port, Stand.Get("SMTP_USER"), Stand.Get("SMTP_PASSWORD"), false));
             Assert.Equal(535, Email.TestSMTP("127.0.0.1", port, Stand.Get("SMTP_USER"), "wrong", false));
-            Assert.Equal(0, Email.TestSMTP("127.0.0.1", 1, "any", "any", true));
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

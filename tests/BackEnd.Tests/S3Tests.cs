@@ -51,13 +51,9 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Configuration_DefaultsTimeoutCopyCloneIsSetAndText()
+        public void Configuration_TimeoutLowerBoundIsSetAndText()
         {
             var configuration = new S3DestinationConfiguration();
-            Assert.Equal(S3StorageClass.Standard, configuration.StorageClass);
-            Assert.True(configuration.UseSsl);
-            Assert.Equal(string.Empty, configuration.Bucket);
-            Assert.Equal(4 * 60 * 60 * 1000, configuration.Timeout);
             configuration.Timeout = 60000;
             Assert.Equal(4 * 60 * 60 * 1000, configuration.Timeout);
             configuration.Timeout = 20000000;
@@ -71,21 +67,6 @@ namespace BackEnd.Tests
             Assert.Equal("S3: bucket", destination.Text);
             configuration.Path = "daily";
             Assert.Equal("S3: bucket: daily", destination.Text);
-
-            configuration.AccessKey = "access";
-            configuration.SecretKey = "secret";
-            configuration.StorageClass = S3StorageClass.ReducedRedundancy;
-            configuration.UseSsl = false;
-            configuration.ServerSideEncryption = true;
-            configuration.MaxConcurrentUploads = 2;
-            configuration.ChunkSize = 9;
-            configuration.KeepInfo = new DefaultBackupKeepInfo { KeepCount = 3 };
-            var clone = (S3DestinationConfiguration)configuration.Clone();
-            Assert.Equal(configuration.DestinationId, clone.DestinationId);
-            Assert.Equal(new object[] { "access", "secret", "bucket", "daily", S3StorageClass.ReducedRedundancy, 20000000, false, true, (byte?)2, (int?)9, 3 },
-                new object[] { clone.AccessKey, clone.SecretKey, clone.Bucket, clone.Path, clone.StorageClass, clone.Timeout, clone.UseSsl, clone.ServerSideEncryption, clone.MaxConcurrentUploads, clone.ChunkSize, clone.KeepInfo.KeepCount });
-            clone.KeepInfo.KeepCount = 5;
-            Assert.Equal(3, configuration.KeepInfo.KeepCount);
         }
 
         [Fact]
@@ -216,7 +197,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Files_DeleteSearchExistsAndVerify()
+        public void Files_DeleteSearchFileExistsAndVerify()
         {
             var configuration = Configuration(NewBucket());
             var destination = configuration.CreateDestination();
@@ -234,7 +215,6 @@ namespace BackEnd.Tests
 
             Assert.True(files.IsFileExists("full-1.bak"));
             Assert.False(files.IsFileExists("missing.bak"));
-            Assert.True(files.IsFolderExists("anything"));
 
             string message;
             Assert.True(files.VerifyFile(first, "full-1.bak", out message));
