@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using Net.Tortevik.Destination.Core;
 
 namespace Net.Tortevik.Destination.FTP
@@ -6,31 +5,14 @@ namespace Net.Tortevik.Destination.FTP
     /// <summary>
     /// Backup destination that stores on an FTP server; its Text shows the server and the folder.
     /// </summary>
-    public sealed class FtpDestination : BackupDestinationBase
+    public sealed class FtpDestination : ConfigurationTextDestinationBase
     {
-        private string _text;
-
         public FtpDestination()
         {
             Name = "FTP";
         }
 
-        public override string Name { get; protected set; }
-
-        public override string Text
-        {
-            get { return _text; }
-            protected set
-            {
-                if (_text != value)
-                {
-                    _text = value;
-                    RaisePropertyChanged("Text");
-                }
-            }
-        }
-
-        private string EvaluateText()
+        protected override string EvaluateText()
         {
             var configuration = (FtpDestinationConfiguration)Configuration;
             return configuration.ConfigurationInfo.IsSet ? string.Format("FTP: {0}/{1}", configuration.Server, configuration.Path) : "The FTP server is not set";
@@ -54,30 +36,6 @@ namespace Net.Tortevik.Destination.FTP
         protected override IDestinationTest CreateTest()
         {
             return new FtpDestinationTest(this);
-        }
-
-        protected override void OnConfigurationChanging(IDestinationConfiguration configuration)
-        {
-            base.OnConfigurationChanging(configuration);
-            if (configuration != null)
-            {
-                configuration.PropertyChanged -= OnConfigurationPropertyChanged;
-            }
-        }
-
-        protected override void OnConfigurationChanged(IDestinationConfiguration configuration)
-        {
-            base.OnConfigurationChanged(configuration);
-            if (configuration != null)
-            {
-                configuration.PropertyChanged += OnConfigurationPropertyChanged;
-                Text = EvaluateText();
-            }
-        }
-
-        private void OnConfigurationPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            Text = EvaluateText();
         }
     }
 }

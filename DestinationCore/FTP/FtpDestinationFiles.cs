@@ -92,7 +92,8 @@ namespace Net.Tortevik.Destination.FTP
         private bool Exists(string path, FileType type)
         {
             var remotePath = GetRemotePath(path);
-            return List(ExtractFilePath(remotePath)).Any(x => x.Type == type && x.Name == ExtractFileName(remotePath));
+            var name = ExtractFileName(remotePath);
+            return List(ExtractFilePath(remotePath)).Any(x => x.Type == type && x.Name == name);
         }
 
         /// <summary>
