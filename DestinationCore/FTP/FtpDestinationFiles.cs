@@ -51,7 +51,7 @@ namespace Net.Tortevik.Destination.FTP
             catch (WebException ex)
             {
                 var response = ex.Response as FtpWebResponse;
-                if (response == null)
+                if (response == null || response.StatusDescription == null)
                 {
                     throw new DestinationException(2000, ex.Message, ex);
                 }

@@ -207,6 +207,24 @@ namespace BackEnd.Tests
                     Assert.Same(destinations[1], changed.Single());
                     Assert.Same(destinations[1], s3Row.Destination);
 
+                    string refused = null, shown = null;
+                    using (Answer(dialog =>
+                    {
+                        var view = All(dialog).OfType<ConfigurationControl>().FirstOrDefault();
+                        if (view == null) return false;
+                        if (view.testButton.Enabled && view.Destination.Test.Result == null) view.testButton.PerformClick();
+                        if (!view.testButton.Enabled || view.Destination.Test.Result == null) return false;
+                        refused = view.Destination.Test.Result.Message;
+                        shown = Find<Label>(dialog, "statusLabel").Text;
+                        view.cancelButton.PerformClick();
+                        return true;
+                    }))
+                    {
+                        Find<Button>(rows().First(), "settingsButton").PerformClick();
+                    }
+                    Assert.NotEmpty(refused);
+                    Assert.Equal(refused, shown);
+
                     list.IsConfirmationRemove = true;
                     foreach (var answer in new[] { "No", "Yes" })
                     {

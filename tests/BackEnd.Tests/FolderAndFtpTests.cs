@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using DestinationsProvider;
 using Net.Tortevik.Destination.Core;
 using Xunit;
@@ -76,7 +78,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Ftp_ARefusedLoginIsTheDestinationsErrorWithTheServersReply_TheNextTestLogsInAnew()
+        public void Ftp_ARefusedLoginIsTheDestinationsErrorWithTheServersReply_TheNextTestLogsInAnew_NoServerIsTheConnectionsError()
         {
             var destination = Destination("FTP", Ftp("wrong"));
             var ex = Assert.Throws<DestinationException>(() => destination.Test.Run());
@@ -85,6 +87,13 @@ namespace BackEnd.Tests
 
             ((Net.Tortevik.Destination.FTP.FtpDestinationConfiguration)destination.Configuration).Password = Stand.Get("FTP_PASSWORD");
             destination.Test.Run();
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var noServer = Destination("FTP", Ftp("wrong").Replace("Port=" + Stand.Get("FTP_PORT"), "Port=" + closedPort));
+            Assert.IsType<WebException>(Assert.Throws<DestinationException>(() => noServer.Test.Run()).InnerException);
         }
     }
 }

@@ -113,9 +113,14 @@ namespace DestinationsProvider.Controls
             using (var form = new Form { Text = configuration.Name, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, StartPosition = FormStartPosition.CenterParent })
             {
                 var control = new ConfigurationControl { Dock = DockStyle.Fill, AutoSize = true, LicenseLevel = LicenseLevel };
+                var statusLabel = new Label { Name = "statusLabel", Dock = DockStyle.Bottom, AutoSize = true };
+                control.TestSuccess += (sender, e) => statusLabel.Text = control.Destination.Test.Result.Message;
+                control.TestException += (sender, e) => statusLabel.Text = control.Destination.Test.Result.Message;
+                control.ConsistencyChanged += (sender, e) => ShowStatus(statusLabel, ((IDestinationConsistency)sender).Messages.OrderBy(x => x.Priority).Select(x => x.Text).FirstOrDefault());
                 control.Configuration = configuration;
                 control.ConfirmConfiguration += (sender, e) => form.DialogResult = DialogResult.OK;
                 form.Controls.Add(control);
+                form.Controls.Add(statusLabel);
                 form.AcceptButton = control.okButton;
                 form.CancelButton = control.cancelButton;
                 if (form.ShowDialog(this) != DialogResult.OK)
@@ -128,6 +133,21 @@ namespace DestinationsProvider.Controls
             var handler = ChangeDestination;
             if (handler != null) handler(this, new DestinationChangedEventArgs(oldDestination, newDestination));
             Raise(ConfirmChangeDestination, new DestinationEventArgs(newDestination));
+        }
+
+        /// <summary>
+        /// Consistency changes come from a worker thread; the label is set on its own.
+        /// </summary>
+        private static void ShowStatus(Label statusLabel, string text)
+        {
+            if (statusLabel.InvokeRequired)
+            {
+                statusLabel.BeginInvoke((Action)(() => statusLabel.Text = text));
+            }
+            else
+            {
+                statusLabel.Text = text;
+            }
         }
 
         private void Raise(EventHandler<DestinationEventArgs> handler, DestinationEventArgs e)
