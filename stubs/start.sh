@@ -9,7 +9,7 @@ export S3_DIR="$STANDIN_DIR/s3" SMTP_MAILDIR="$STANDIN_DIR/smtp" RELAY_DIR="$STA
 export SMTP_TLS_KEY="$STANDIN_DIR/key.pem" SMTP_TLS_CERT="$STANDIN_DIR/cert.pem"
 export AWS_ENDPOINT_URL_S3="http://127.0.0.1:$S3_PORT" S3_PROXY="http://127.0.0.1:$S3_PORT" RELAY_PROXY="http://127.0.0.1:$RELAY_PORT"
 mkdir -p "$S3_DIR" "$DROPBOX_STANDIN_ROOT"
-[ -f "$SMTP_TLS_CERT" ] || openssl req -x509 -newkey rsa:2048 -nodes -keyout "$SMTP_TLS_KEY" -out "$SMTP_TLS_CERT" -days 2 -subj /CN=localhost 2>/dev/null
+[ -f "$SMTP_TLS_CERT" ] || openssl req -x509 -newkey rsa:2048 -nodes -keyout "$SMTP_TLS_KEY" -out "$SMTP_TLS_CERT" -days 2 -subj /CN=localhost -addext subjectAltName=DNS:localhost,DNS:mail-relay.example,IP:127.0.0.1 2>/dev/null
 STANDIN_PIDS=()
 node stubs/s3-server.js & STANDIN_PIDS+=($!)
 node stubs/smtp-server.js & STANDIN_PIDS+=($!)

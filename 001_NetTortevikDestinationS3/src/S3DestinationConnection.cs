@@ -48,9 +48,10 @@ namespace Net.Tortevik.Destination.S3
         /// </summary>
         protected override void CloseConnection()
         {
-            // destroy a session
+            // destroy a session; the transfer utility does not dispose the client it was given
             if (_transferUtility != null)
             {
+                _transferUtility.S3Client.Dispose();
                 _transferUtility.Dispose();
                 // Clearing the field makes the next S3Transfer access build a new client.
                 _transferUtility = null;
@@ -108,6 +109,12 @@ namespace Net.Tortevik.Destination.S3
                                     throw;
                                 }
                             }
+                            finally
+                            {
+                                // The lookup client is needed only here; the second client below
+                                // serves the bucket.
+                                s3Client.Dispose();
+                            }
 
                             // The second client targets the bucket's own endpoint; UseSsl chooses
                             // between https and http in the service URL.
@@ -123,9 +130,9 @@ namespace Net.Tortevik.Destination.S3
 
         private void OnDestinationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Drops the cached utility when the destination's configuration object is replaced, so
-            // the next access builds a client from the new settings.
-            if (sender is S3Destination && e.PropertyName == "Configuration") {_transferUtility = null;}
+            // Releases and drops the cached utility when the destination's configuration object is
+            // replaced, so the next access builds a client from the new settings.
+            if (sender is S3Destination && e.PropertyName == "Configuration") {CloseConnection();}
         }
     }
 

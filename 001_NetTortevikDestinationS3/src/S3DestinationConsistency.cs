@@ -72,6 +72,9 @@ namespace Net.Tortevik.Destination.S3
                 }
                 else
                 {
+                    // An earlier message of another bucket rule is removed, so only the failing
+                    // rule's message stays.
+                    foreach (var stale in Messages.Where(x => x.Code == ConsistencyCodeBucket && x != message).ToArray()) {RemoveMessage(stale);}
                     if (message != null) {AddMessage(message);}
                 }
             }

@@ -98,9 +98,9 @@ namespace Net.Tortevik.Destination.S3
         /// </param>
         protected override IRemoteFileInfo[] DoSearch(string path, string searchPattern)
         {
-            // Dots in the search path are replaced with underscores before it becomes the listing
-            // prefix, so a prefix such as "a.b" matches only keys containing "a_b".
-            path = this.UpdatePath(path).Replace('.', '_');
+            // The search path is normalised as uploads normalise their keys, dots kept, so the
+            // listing prefix matches the stored keys.
+            path = this.UpdatePath(path);
             // A null folder path is treated as empty so that the StartsWith and Length calls below
             // do not fail.
             string bucketPath = this.GetPath() ?? string.Empty;

@@ -46,20 +46,20 @@ namespace DestinationsProvider
             try
             {
                 // CreateInstance returns null when the class name is not found in the assembly, so
-                // the cast passes and the KeepInfo assignment below then throws
-                // NullReferenceException outside the catch.
+                // the cast passes and the KeepInfo assignment below throws; being inside the try,
+                // that failure is wrapped like the others.
                 result =
                     (Net.Tortevik.Destination.Core.IDestinationConfiguration)
                         Assembly.LoadFile(Path.Combine(RootPath, AssemblyFileName)).CreateInstance(
                             ConfigurationClassName);
+                // Every new configuration starts with a default keep policy, replacing whatever the
+                // plug-in constructor set.
+                result.KeepInfo = new Net.Tortevik.Destination.Core.DefaultBackupKeepInfo();
             }
             catch (Exception exception)
             {
                 throw new InvalidOperationException("Cannot instantiate the configuration", exception);
             }
-            // Every new configuration starts with a default keep policy, replacing whatever the
-            // plug-in constructor set.
-            result.KeepInfo = new Net.Tortevik.Destination.Core.DefaultBackupKeepInfo();
             return result;
         }
 

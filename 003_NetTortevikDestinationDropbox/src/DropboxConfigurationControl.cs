@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Dropbox.Api;
 using Net.Tortevik.Destination.Core;
@@ -103,6 +104,7 @@ namespace Net.Tortevik.Destination.Dropbox
         {
             var dropboxDestination = destination as DropboxDestination;
             InitializeDestinationView(dropboxDestination);
+            if (_profileControl != null) _profileControl.Destination = dropboxDestination;
             _authorizeControl?.UpdateData();
             _waitingAuthorizationControl?.UpdateData();
         }
@@ -247,7 +249,9 @@ namespace Net.Tortevik.Destination.Dropbox
                 this.Invoke(showProgress);
                 try
                 {
-                    var tResponse = DropboxOAuth2Helper.ProcessCodeFlowAsync(authCode, AppData.GetAppKey(), AppData.GetAppSecret(), null, null);
+                    // Started off the UI thread, so the wait below cannot hold up a continuation that
+                    // would resume on it.
+                    var tResponse = Task.Run(() => DropboxOAuth2Helper.ProcessCodeFlowAsync(authCode, AppData.GetAppKey(), AppData.GetAppSecret(), null, null));
                     // Blocks until the token exchange ends; a failure propagates after the view is
                     // restored.
                     tResponse.Wait();
@@ -325,8 +329,8 @@ namespace Net.Tortevik.Destination.Dropbox
             {
                 if (_profileControl == null)
                 {
-                    // Bound to the destination present when first created; later destination
-                    // changes do not update it.
+                    // Bound to the destination present when first created; SetDestination hands
+                    // it each later one.
                     var control = new ProfileControl()
                     {
                         Destination = this.Destination as DropboxDestination

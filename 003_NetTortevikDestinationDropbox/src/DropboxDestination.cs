@@ -67,16 +67,19 @@ namespace Net.Tortevik.Destination.Dropbox
             try
             {
                 // Wait rethrows a failed request as an AggregateException, which the catch below
-                // handles.
-                var tAccount = new DropboxClient(configuration.Configuration.AccessToken).Users.GetCurrentAccountAsync();
-                tAccount.Wait();
-                var displayName = tAccount?.Result != null ? tAccount.Result.Name.DisplayName : string.Empty;
-                var path = files.GetFullPath();
-                text = string.Format(Resources.LocalStrings.DropboxText01, displayName, path);
+                // handles. The client is released when the account has been read.
+                using (var client = new DropboxClient(configuration.Configuration.AccessToken))
+                {
+                    var tAccount = client.Users.GetCurrentAccountAsync();
+                    tAccount.Wait();
+                    var displayName = tAccount?.Result != null ? tAccount.Result.Name.DisplayName : string.Empty;
+                    var path = files.GetFullPath();
+                    text = string.Format(Resources.LocalStrings.DropboxText01, displayName, path);
 
-                // Success clears an earlier connection error from the consistency list.
-                TextErrorMessage.Text = string.Empty;
-                this.Consistency.PostRemoveConsistencyMessage(TextErrorMessage);
+                    // Success clears an earlier connection error from the consistency list.
+                    TextErrorMessage.Text = string.Empty;
+                    this.Consistency.PostRemoveConsistencyMessage(TextErrorMessage);
+                }
             }
             catch (System.Exception x)
             {

@@ -46,7 +46,7 @@ namespace Net.Tortevik.Destination.Dropbox
                         // HttpClient timeout.
                         this.DropboxClient = new DropboxClient(configuration.AccessToken, new DropboxClientConfig()
                         {
-                            HttpClient = new HttpClient()
+                            HttpClient = _httpClient = new HttpClient()
                             {
                                 Timeout = TimeSpan.FromMinutes(10)
                             }
@@ -58,6 +58,12 @@ namespace Net.Tortevik.Destination.Dropbox
 
         protected override void CloseConnection()
         {
+            // The client and the HttpClient it was given are both released.
+            if (DropboxClient != null)
+            {
+                DropboxClient.Dispose();
+                _httpClient.Dispose();
+            }
             DropboxClient = null;
         }
         #endregion
@@ -67,6 +73,8 @@ namespace Net.Tortevik.Destination.Dropbox
         /// Static, so client creation is serialized across all connections, not per instance.
         /// </summary>
         private static readonly Object SyncRoot = new Object();
+
+        private HttpClient _httpClient;
         #endregion
     }
 }

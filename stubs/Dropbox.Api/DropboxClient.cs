@@ -16,7 +16,7 @@ namespace Dropbox.Api
         public HttpClient HttpClient { get; set; }
     }
 
-    public class DropboxClient
+    public class DropboxClient : IDisposable
     {
         public DropboxClient(string oauth2AccessToken)
             : this(oauth2AccessToken, new DropboxClientConfig())
@@ -32,6 +32,13 @@ namespace Dropbox.Api
         public UsersUserRoutes Users { get; private set; }
 
         public FilesUserRoutes Files { get; private set; }
+
+        /// <summary>
+        /// The stand-in keeps no connection of its own, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     public enum OAuthResponseType

@@ -75,6 +75,8 @@ namespace BackEnd.Tests
 
             Assert.Null(new DestinationMetaData { IsInstalled = false }.CreateConfiguration());
             Assert.Equal("Cannot instantiate the configuration", Assert.Throws<InvalidOperationException>(() => Destinations.FindMetaData("Boxcom").CreateConfiguration()).Message);
+            var missingClass = new DestinationMetaData { IsInstalled = true, DestinationPath = string.Empty, AssemblyFileName = "AS3Destination.dll", ConfigurationClassName = "Net.Tortevik.Destination.S3.Missing" };
+            Assert.Equal("Cannot instantiate the configuration", Assert.Throws<InvalidOperationException>(() => missingClass.CreateConfiguration()).Message);
             Assert.Equal("Cannot load configuration type", Assert.Throws<InvalidOperationException>(() => Destinations.FindMetaData("GoogleDrive").GetConfigurationType()).Message);
         }
 
@@ -245,6 +247,15 @@ namespace BackEnd.Tests
                     destinations.Clear();
                     Assert.Empty(rows());
                     Assert.Single(All(list).OfType<EmptyDestinationListControl>());
+                }
+
+                using (var form = new Form())
+                {
+                    var list = new DestinationListControl { Dock = DockStyle.Fill };
+                    form.Controls.Add(list);
+                    list.LoadFromConfigurations(new IDestinationConfiguration[] { s3 });
+                    form.Show();
+                    Assert.Equal(list.Width - list.Padding.Horizontal, All(list).OfType<DestinationItemControl>().Single().Width);
                 }
             });
         }

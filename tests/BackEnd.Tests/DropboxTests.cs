@@ -143,6 +143,8 @@ namespace BackEnd.Tests
             files.DeleteFile("full.bak");
             Assert.False(files.IsFileExists("full.bak"));
             Assert.True(File.Exists(Path.Combine(Stand.Get("DROPBOX_STANDIN_ROOT"), "accounts", account, "backups", "sets", "diff.bak")));
+            files.UploadFile(LocalFile("copy.bak", 5), "backups\\copy.bak");
+            Assert.True(File.Exists(Path.Combine(Stand.Get("DROPBOX_STANDIN_ROOT"), "accounts", account, "backups", "backups", "copy.bak")));
         }
 
         [Fact]
@@ -203,6 +205,10 @@ namespace BackEnd.Tests
                     form.Show();
                     Assert.Empty(control.Controls.Find("AuthorizeControl", true));
                     Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(account)));
+
+                    string other;
+                    control.Configuration = Configuration(NewToken(out other));
+                    Stand.WaitFor(() => control.Controls.Find("profileLabel", true).Any(x => x.Text.Contains(other)), "the other account");
                 }
             });
         }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Net.Tortevik.BackupCore.Business;
 using Net.Tortevik.BackupCore.License;
@@ -84,9 +83,7 @@ namespace BackEnd.Tests
         [Fact]
         public void SendEmail_Ssl_ImplicitOn465_ExplicitElsewhere_NoneWhenOff()
         {
-            var certificate = new X509Certificate2(Stand.Get("SMTP_TLS_CERT"));
-            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => cert != null && cert.GetCertHashString() == certificate.GetCertHashString();
-            try
+            using (Stand.TrustStandInCertificate())
             {
                 var implicitTls = Smtp("tls@example.test");
                 implicitTls.EnableSsl = true;
@@ -99,10 +96,6 @@ namespace BackEnd.Tests
 
                 Assert.Contains("\"secure\": false", SendAndKeep(Smtp("tls@example.test"), "plain"));
             }
-            finally
-            {
-                ServicePointManager.ServerCertificateValidationCallback = null;
-            }
         }
 
         [Fact]
@@ -113,11 +106,15 @@ namespace BackEnd.Tests
             LicenseData.GetLicenseData(settings).LicenseKey = "KEY-FROM-SETTINGS";
             var smtp = Smtp("boss@example.test,");
 
-            Email.SendEmail(smtp, "via relay", "relayed body", true, settings, "user-7");
-            Email.SendWebLog("weblog subject", "weblog body", settings, "user-8");
-            Email.SendFeedback("feedback text", settings, "user-9");
+            using (Stand.TrustStandInCertificate())
+            {
+                Email.SendEmail(smtp, "via relay", "relayed body", true, settings, "user-7");
+                Email.SendWebLog("weblog subject", "weblog body", settings, "user-8");
+                Email.SendFeedback("feedback text", settings, "user-9");
+            }
 
             var kept = Stand.Kept("RELAY_DIR").Reverse().Take(3).Reverse().ToArray();
+            Assert.All(kept, x => Assert.Contains("\"secure\": true", x));
             Assert.All(kept, x => Assert.Contains("\"guid\": \"KEY-FROM-SETTINGS\"", x));
             Assert.All(kept, x => Assert.Contains("\"machineName\": \"" + Environment.MachineName + "\"", x));
             Assert.Contains("\"to\": \"boss@example.test\"", kept[0]);
@@ -138,21 +135,24 @@ namespace BackEnd.Tests
             Assert.Equal(0, Email.TestSMTP("127.0.0.1", port, Stand.Get("SMTP_USER"), Stand.Get("SMTP_PASSWORD"), false));
             Assert.Equal(535, Email.TestSMTP("127.0.0.1", port, Stand.Get("SMTP_USER"), "wrong", false));
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var server = Task.Run(() =>
+            // A server that says these lines and then waits, open, for the test's answer.
+            Func<string, int> answer = lines =>
             {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var test = Task.Run(() => Email.TestSMTP("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, "any", "any", false));
                 using (var client = listener.AcceptTcpClient())
-                using (var writer = new StreamWriter(client.GetStream()))
                 {
-                    writer.Write("554 No service here\r\n");
+                    var writer = new StreamWriter(client.GetStream());
+                    writer.Write(lines);
                     writer.Flush();
-                    new StreamReader(client.GetStream()).ReadLine();
+                    Assert.True(test.Wait(10000), "TestSMTP did not answer");
                 }
-            });
-            Assert.Equal(554, Email.TestSMTP("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, "any", "any", false));
-            server.Wait();
-            listener.Stop();
+                listener.Stop();
+                return test.Result;
+            };
+            Assert.Equal(554, answer("554 No service here\r\n"));
+            Assert.Equal(504, answer("220 ready\r\n250-localhost\r\n250 AUTH PLAIN\r\n504 Unrecognized authentication type\r\n"));
         }
 
         [Fact]

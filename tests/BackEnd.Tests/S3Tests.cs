@@ -212,6 +212,8 @@ namespace BackEnd.Tests
             var log = files.Search("sets", "*.txt").Single();
             Assert.Equal("sets", log.Path);
             Assert.Equal(FileType.File, log.Type);
+            files.UploadFile(LocalFile(400), "sets.1/full.bak");
+            Assert.Equal("sets.1", files.Search("sets.1", null).Single().Path);
 
             Assert.True(files.IsFileExists("full-1.bak"));
             Assert.False(files.IsFileExists("missing.bak"));

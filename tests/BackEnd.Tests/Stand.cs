@@ -4,6 +4,7 @@ using System.Runtime.ExceptionServices;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Xunit;
 
@@ -34,6 +35,25 @@ namespace BackEnd.Tests
         public static void UseProxy(string name)
         {
             WebRequest.DefaultWebProxy = new WebProxy(Get(name));
+        }
+
+        /// <summary>
+        /// Accepts the TLS stand-ins' own certificate (SMTP_TLS_CERT) while the result is not
+        /// disposed, as a machine that trusts it would.
+        /// </summary>
+        public static IDisposable TrustStandInCertificate()
+        {
+            var certificate = new X509Certificate2(Get("SMTP_TLS_CERT"));
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => cert != null && cert.GetCertHashString() == certificate.GetCertHashString();
+            return new Trust();
+        }
+
+        private class Trust : IDisposable
+        {
+            public void Dispose()
+            {
+                ServicePointManager.ServerCertificateValidationCallback = null;
+            }
         }
 
         /// <summary>

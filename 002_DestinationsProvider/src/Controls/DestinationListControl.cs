@@ -41,11 +41,11 @@ namespace DestinationsProvider.Controls
             // are built at design time.
             if (!DesignMode)
             {
-                OnResetDestinations();
-
-                // Only item controls created after this line take this width, because
-                // CreateDestinationItemControl reads ChildrenWidth when it builds each one.
+                // Set before the rebuild, because CreateDestinationItemControl reads ChildrenWidth
+                // when it builds each item control.
                 ChildrenWidth = Width - Padding.Left - Padding.Right;
+
+                OnResetDestinations();
             }
         }
 
@@ -157,6 +157,7 @@ namespace DestinationsProvider.Controls
                 {
                     var destination = control.Destination;
                     RaiseDeleteDestination(new DestinationEventArgs(destination));
+                    control.Dispose();
                 }
             }
             finally
@@ -199,6 +200,7 @@ namespace DestinationsProvider.Controls
             foreach (var control in tempBin)
             {
                 controls.Remove(control);
+                control.Dispose();
             }
 
             // Rebuilt in list order, which restores the index correspondence the other handlers

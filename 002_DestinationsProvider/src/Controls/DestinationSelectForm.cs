@@ -49,8 +49,8 @@ namespace DestinationsProvider.Controls
             if (form.Owner == null)
             {
                 var rect = System.Windows.Forms.Screen.GetWorkingArea(form);
-                form.Top = (rect.Height / 2) - (form.Height / 2);
-                form.Left = (rect.Width / 2) - (form.Width / 2);
+                form.Top = rect.Top + (rect.Height / 2) - (form.Height / 2);
+                form.Left = rect.Left + (rect.Width / 2) - (form.Width / 2);
                 return;
             }
 

@@ -19,7 +19,19 @@ namespace Net.Tortevik.Destination.Dropbox.Controls {
       Load += (sender, e) => UpdateProfileAsync();
     }
 
-    public DropboxDestination Destination { get; set; }
+    private DropboxDestination _destination;
+
+    /// <summary>
+    /// A destination given while the view is shown is read at once; before that, Load reads it.
+    /// </summary>
+    public DropboxDestination Destination {
+      get { return _destination; }
+      set {
+        var changed = _destination != value;
+        _destination = value;
+        if (changed && Created && Parent != null) UpdateProfileAsync();
+      }
+    }
 
     public event EventHandler<AppAuthorizationEventArgs> AppAuthorization;
 
@@ -30,7 +42,9 @@ namespace Net.Tortevik.Destination.Dropbox.Controls {
       var configuration = (DropboxDestinationConfiguration)Destination.Configuration;
       _profileLabel.Text = LocalStrings.ConnectProgressMessage;
       var scheduler = TaskScheduler.FromCurrentSynchronizationContext();
-      return new DropboxClient(configuration.AccessToken).Users.GetCurrentAccountAsync().ContinueWith(task => {
+      var client = new DropboxClient(configuration.AccessToken);
+      return client.Users.GetCurrentAccountAsync().ContinueWith(task => {
+        client.Dispose();
         if (task.IsFaulted) {
           _profileLabel.Text = ExceptionTool.GetFullMessage(task.Exception);
           return;

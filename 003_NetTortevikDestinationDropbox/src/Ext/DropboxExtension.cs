@@ -74,7 +74,7 @@ namespace Net.Tortevik.Destination.Dropbox.Ext {
           var isFromPathSeparator = PathSeparators.Contains(path1.FirstOrDefault());
           var first = path1.Split(PathSeparators, StringSplitOptions.RemoveEmptyEntries);
           var second = path2.Split(PathSeparators, StringSplitOptions.RemoveEmptyEntries);
-          var united = first.Union(second);
+          var united = first.Concat(second);
           var result = string.Join(PathSeparators[0].ToString(CultureInfo.InvariantCulture), united);
           if (isFromPathSeparator) {
             result = PathSeparators[0] + result;

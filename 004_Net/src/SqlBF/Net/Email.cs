@@ -16,7 +16,7 @@ namespace SqlBF.Net
 
         #region Constants
 
-        public const string SendMailUrl = "http://mail-relay.example/SendMail.asmx";
+        public const string SendMailUrl = "https://mail-relay.example/SendMail.asmx";
         public const string WebLogEmailAddress = "weblog@mail-relay.example";
         public const string ErrorLogEmailAddress = "errorlog@mail-relay.example";
 
@@ -169,48 +169,50 @@ namespace SqlBF.Net
             else
             {
 
-                var tcpClient = new System.Net.Sockets.TcpClient();
-                tcpClient.Connect(server, port);
-                System.Net.Sockets.NetworkStream networkStream = tcpClient.GetStream();
-                var writer = new StreamWriter(networkStream);
-                var reader = new StreamReader(networkStream);
-                writer.WriteLine("EHLO " + server);
-                writer.Flush();
-                var response = reader.ReadLine();
-                // The server greeting must carry 220; any other code, or -1 if it cannot be
-                // parsed, is returned as the result.
-                if (GetCode(response) != 220) { return GetCode(response); }
-
-                writer.WriteLine("AUTH LOGIN");
-                writer.Flush();
-
-                DateTime d = DateTime.Now;
-                // Lines are skipped until a 334 challenge arrives; after 5 seconds of other lines
-                // the test gives up and reports 0.
-                while ((response = reader.ReadLine()) != null && GetCode(response) != 334)
+                using (var tcpClient = new System.Net.Sockets.TcpClient())
                 {
-                    if (DateTime.Now.Subtract(d).TotalSeconds > 5) { return 0; }
+                    tcpClient.Connect(server, port);
+                    System.Net.Sockets.NetworkStream networkStream = tcpClient.GetStream();
+                    var writer = new StreamWriter(networkStream);
+                    var reader = new StreamReader(networkStream);
+                    writer.WriteLine("EHLO " + server);
+                    writer.Flush();
+                    var response = reader.ReadLine();
+                    // The server greeting must carry 220; any other code, or -1 if it cannot be
+                    // parsed, is returned as the result.
+                    if (GetCode(response) != 220) { return GetCode(response); }
+
+                    writer.WriteLine("AUTH LOGIN");
+                    writer.Flush();
+
+                    DateTime d = DateTime.Now;
+                    // The EHLO reply's 250 lines are skipped; the first other line answers AUTH LOGIN.
+                    // After 5 seconds of 250 lines the test gives up and reports 0.
+                    while ((response = reader.ReadLine()) != null && GetCode(response) == 250)
+                    {
+                        if (DateTime.Now.Subtract(d).TotalSeconds > 5) { return 0; }
+                    }
+
+                    if (GetCode(response) != 334) { return GetCode(response); }
+
+                    // The user name and then the password are each sent as Base64 of their code page
+                    // 1251 bytes, as AUTH LOGIN expects.
+                    writer.WriteLine(Convert.ToBase64String(System.Text.Encoding.GetEncoding(1251).GetBytes(username)));
+                    writer.Flush();
+                    response = reader.ReadLine();
+
+                    if (GetCode(response) != 334) { return GetCode(response); }
+
+                    writer.WriteLine(Convert.ToBase64String(System.Text.Encoding.GetEncoding(1251).GetBytes(password)));
+                    writer.Flush();
+                    response = reader.ReadLine();
+
+                    // 235 means the login was accepted; any other code is returned to the caller, for
+                    // example 535 for bad credentials.
+                    if (GetCode(response) != 235) { return GetCode(response); }
+
+                    return 0;
                 }
-
-                if (GetCode(response) != 334) { return GetCode(response); }
-
-                // The user name and then the password are each sent as Base64 of their code page
-                // 1251 bytes, as AUTH LOGIN expects.
-                writer.WriteLine(Convert.ToBase64String(System.Text.Encoding.GetEncoding(1251).GetBytes(username)));
-                writer.Flush();
-                response = reader.ReadLine();
-
-                if (GetCode(response) != 334) { return GetCode(response); }
-
-                writer.WriteLine(Convert.ToBase64String(System.Text.Encoding.GetEncoding(1251).GetBytes(password)));
-                writer.Flush();
-                response = reader.ReadLine();
-
-                // 235 means the login was accepted; any other code is returned to the caller, for
-                // example 535 for bad credentials.
-                if (GetCode(response) != 235) { return GetCode(response); }
-
-                return 0;
 
             }
         }
@@ -225,8 +227,8 @@ namespace SqlBF.Net
         {
             int code;
             // The code is the text before the first space or hyphen, so both "250 OK" and
-            // "250-SIZE" give 250; non-numeric text gives -1.
-            if (int.TryParse(response.Split(new[] { ' ', '-' })[0], out code))
+            // "250-SIZE" give 250; non-numeric text, or no line at all, gives -1.
+            if (response != null && int.TryParse(response.Split(new[] { ' ', '-' })[0], out code))
             {
                 return code;
             }
