@@ -159,7 +159,7 @@ namespace Net.Tortevik.Destination.S3
             }
         }
 
-        private void OnConfigurationPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnConfigurationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             Text = EvaluateText();
         }

@@ -34,11 +34,11 @@ namespace Net.Tortevik.Destination.S3
         private byte? _maxConcurrentUploads;
         public const byte DefaultMaxConcurrentUploads = 4;
         /// <summary>
-        /// Null means no explicit chunk size has been chosen; DefaultChinkSize holds the fallback
+        /// Null means no explicit chunk size has been chosen; DefaultChunkSize holds the fallback
         /// value of 16.
         /// </summary>
         private int? _chunkSize;
-        public const int DefaultChinkSize = 16;
+        public const int DefaultChunkSize = 16;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="S3DestinationConfiguration"/> class.
@@ -115,16 +115,17 @@ namespace Net.Tortevik.Destination.S3
             // The target must be an S3DestinationConfiguration; the cast yields null otherwise,
             // and the first assignment then throws.
             base.CopyTo(configuration);
-            (configuration as S3DestinationConfiguration).AccessKey = AccessKey;
-            (configuration as S3DestinationConfiguration).SecretKey = SecretKey;
-            (configuration as S3DestinationConfiguration).Bucket = Bucket;
-            (configuration as S3DestinationConfiguration).StorageClass = StorageClass;
-            (configuration as S3DestinationConfiguration).Path = Path;
-            (configuration as S3DestinationConfiguration).Timeout = Timeout;
-            (configuration as S3DestinationConfiguration).UseSsl = UseSsl;
-            (configuration as S3DestinationConfiguration).ServerSideEncryption = ServerSideEncryption;
-            (configuration as S3DestinationConfiguration).MaxConcurrentUploads = MaxConcurrentUploads;
-            (configuration as S3DestinationConfiguration).ChunkSize = ChunkSize;
+            var target = configuration as S3DestinationConfiguration;
+            target.AccessKey = AccessKey;
+            target.SecretKey = SecretKey;
+            target.Bucket = Bucket;
+            target.StorageClass = StorageClass;
+            target.Path = Path;
+            target.Timeout = Timeout;
+            target.UseSsl = UseSsl;
+            target.ServerSideEncryption = ServerSideEncryption;
+            target.MaxConcurrentUploads = MaxConcurrentUploads;
+            target.ChunkSize = ChunkSize;
         }
 
         /// <summary>

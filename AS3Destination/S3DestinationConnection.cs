@@ -37,7 +37,6 @@ namespace Net.Tortevik.Destination.S3
         /// </summary>
         protected override void OpenConnection()
         {
-            var destinationConfiguration = (S3DestinationConfiguration)Destination.Configuration;
             // Reading S3Transfer forces the client to be built, so bucket lookup or creation
             // happens and any failures surface when the connection opens.
             var transferUtility = S3Transfer;
@@ -83,14 +82,14 @@ namespace Net.Tortevik.Destination.S3
                             {
                                 var locationResponse = s3Client.GetBucketLocation(location);
                                 // An empty location constraint is treated as "US".
-                                var locationConstraint = string.IsNullOrEmpty(((Amazon.Runtime.ConstantClass)locationResponse.Location).Value) ? "US" : ((Amazon.Runtime.ConstantClass)locationResponse.Location).Value;
+                                var locationConstraint = string.IsNullOrEmpty(locationResponse.Location.Value) ? S3Endpoint.EndpointLocationUs : locationResponse.Location.Value;
                                 endPointLocation = S3Endpoint.Items.FirstOrDefault(x => x.LocationConstraint == locationConstraint);
                                 if (endPointLocation == null)
                                 {
                                     var message = string.Format(S3Resources.S3BucketLocationNotFound2, destinationConfiguration.Bucket, locationResponse.Location);
                                     // The bucket exists but its location has no matching entry in
                                     // S3Endpoint.Items; error 4001 is raised.
-                                    throw new DestinationException(4001, message, false);
+                                    throw new DestinationException(MessageCodes.AS3InitializationError, message, false);
                                 }
                             }
                             catch (AmazonS3Exception ex)
@@ -102,7 +101,7 @@ namespace Net.Tortevik.Destination.S3
                                 {
                                     var bucket = new PutBucketRequest { BucketName = destinationConfiguration.Bucket, BucketRegion = S3Region.US };
                                     s3Client.PutBucket(bucket);
-                                    endPointLocation = S3Endpoint.Items.First(x => x.LocationConstraint == "US");
+                                    endPointLocation = S3Endpoint.Items.First(x => x.LocationConstraint == S3Endpoint.EndpointLocationUs);
                                 }
                                 else
                                 {

@@ -16,7 +16,7 @@ namespace Net.Tortevik.Destination.S3
         /// <summary>
         /// Names must be 3 to 255 characters long, inclusive.
         /// </summary>
-        private const int MinBucketLenght = 3;
+        private const int MinBucketLength = 3;
         private const int MaxBucketLength = 255;
         public const string ConsistencyCodeBucket = "bucket";
         /// <summary>
@@ -100,7 +100,7 @@ namespace Net.Tortevik.Destination.S3
                 message = EmptyBucketMessage;
                 return false;
             }
-            if (bucketName.Length < MinBucketLenght || bucketName.Length > MaxBucketLength)
+            if (bucketName.Length < MinBucketLength || bucketName.Length > MaxBucketLength)
             {
                 message = LengthBucketNameMessage;
                 return false;

@@ -83,7 +83,7 @@ namespace Net.Tortevik.Destination.S3
             {
                 // Every failure, including a missing bucket or denied access, is wrapped as code
                 // 4005 with the inner exception kept.
-                throw new DestinationException(4005, LocalStrings.S3DestinationExceptionMessage, ex);
+                throw new DestinationException(MessageCodes.DeleteFileError, LocalStrings.S3DestinationExceptionMessage, ex);
             }
         }
 
@@ -164,7 +164,7 @@ namespace Net.Tortevik.Destination.S3
 
                     // S3 service errors pass false as the last argument, while the generic handler
                     // below does not; both use code 4006 and log the prefix.
-                    throw new DestinationException(4006, LocalStrings.S3DestinationExceptionMessage, ex, false);
+                    throw new DestinationException(MessageCodes.SearchFilesError, LocalStrings.S3DestinationExceptionMessage, ex, false);
                 }
 
                 #endregion
@@ -173,7 +173,7 @@ namespace Net.Tortevik.Destination.S3
                     string msg = string.Format(LocalStrings.S3ListObjectsErrorMessage, rootPath);
                     this.Destination.Logger.LogError(msg);
 
-                    throw new DestinationException(4006, LocalStrings.S3DestinationExceptionMessage, ex);
+                    throw new DestinationException(MessageCodes.SearchFilesError, LocalStrings.S3DestinationExceptionMessage, ex);
                 }
             }
             while (!string.IsNullOrEmpty(nextMarker));
@@ -298,12 +298,12 @@ namespace Net.Tortevik.Destination.S3
                 }
                 else
                 {
-                    throw new DestinationException(4003, LocalStrings.S3DestinationExceptionMessage, ex);
+                    throw new DestinationException(MessageCodes.FileExistsError, LocalStrings.S3DestinationExceptionMessage, ex);
                 }
             }
             catch (Exception ex)
             {
-                throw new DestinationException(4003, LocalStrings.S3DestinationExceptionMessage, ex);
+                throw new DestinationException(MessageCodes.FileExistsError, LocalStrings.S3DestinationExceptionMessage, ex);
             }
 
             return ret;
@@ -337,7 +337,7 @@ namespace Net.Tortevik.Destination.S3
             // Part size in MiB: a configured ChunkSize is raised to at least 8, and the default is
             // 16. For example, ChunkSize 5 becomes 8 MiB = 8388608 bytes; the long cast happens
             // before multiplying, so the product does not overflow.
-            long partSize = (long)(config.ChunkSize.HasValue ? Math.Max(config.ChunkSize.Value, (byte)8) : (byte)16) * 1024 * 1024;
+            long partSize = (long)(config.ChunkSize.HasValue ? Math.Max(config.ChunkSize.Value, 8) : S3DestinationConfiguration.DefaultChunkSize) * 1024 * 1024;
 
             var conn = this.GetS3Connection();
 
@@ -367,10 +367,10 @@ namespace Net.Tortevik.Destination.S3
                 // the same code 4004.
                 if (ex.StatusCode == HttpStatusCode.Forbidden)
                 {
-                    throw new DestinationException(4004, LocalStrings.S3DestinationExceptionMessage, ex, false);
+                    throw new DestinationException(MessageCodes.UploadFileError, LocalStrings.S3DestinationExceptionMessage, ex, false);
                 }
 
-                throw new DestinationException(4004, LocalStrings.S3DestinationExceptionMessage, ex);
+                throw new DestinationException(MessageCodes.UploadFileError, LocalStrings.S3DestinationExceptionMessage, ex);
             }
 
             #endregion
@@ -384,7 +384,7 @@ namespace Net.Tortevik.Destination.S3
             catch (Exception ex)
             {
                 Log.Error("DoUploadFile: Failed to uploading file", ex);
-                throw new DestinationException(4004, LocalStrings.S3DestinationExceptionMessage, ex);
+                throw new DestinationException(MessageCodes.UploadFileError, LocalStrings.S3DestinationExceptionMessage, ex);
             }
         }
 
@@ -481,7 +481,7 @@ namespace Net.Tortevik.Destination.S3
                                {
                                    // Defaults to 4 parallel part uploads when the configuration
                                    // does not set a value.
-                                   MaxConcurrentTasks = config.MaxConcurrentUploads ?? 4,
+                                   MaxConcurrentTasks = config.MaxConcurrentUploads ?? S3DestinationConfiguration.DefaultMaxConcurrentUploads,
                                    OnCreateTask =
                                        (queue, i) =>
                                        {
@@ -537,14 +537,14 @@ namespace Net.Tortevik.Destination.S3
                                            return req;
                                        },
                                    OnExecuteTask =
-                                       (queue, i, arg3) =>
+                                       (queue, i, request) =>
                                        {
                                            UploadPartResponse resp = null;
                                            queue.Source.Log.Trace("PutFileInPartials: uploader.OnExecuteTask run. Bucket: \"{0}\"; Key: \"{1}\"; UploadId: \"{2}\"; PartNumber: \"{3}\"",
-                                                                  arg3.BucketName,
-                                                                  arg3.Key,
-                                                                  string.Format("{0}...{1}", new string(arg3.UploadId.Take(4).ToArray()), new string(arg3.UploadId.Reverse().Take(4).ToArray())),
-                                                                  arg3.PartNumber);
+                                                                  request.BucketName,
+                                                                  request.Key,
+                                                                  string.Format("{0}...{1}", new string(request.UploadId.Take(4).ToArray()), new string(request.UploadId.Reverse().Take(4).ToArray())),
+                                                                  request.PartNumber);
 
                                            // Each part gets up to 4 attempts with a 250 ms pause
                                            // between them; the fourth failure throws.
@@ -552,11 +552,11 @@ namespace Net.Tortevik.Destination.S3
                                            {
                                                try
                                                {
-                                                   resp = queue.Source.Client.UploadPart(arg3);
+                                                   resp = queue.Source.Client.UploadPart(request);
                                                }
                                                catch (Exception ex)
                                                {
-                                                   string errMsg = string.Format(LocalStrings.FilePartUploadErrorMessage3, arg3.PartNumber, arg3.FilePosition, arg3.PartSize);
+                                                   string errMsg = string.Format(LocalStrings.FilePartUploadErrorMessage3, request.PartNumber, request.FilePosition, request.PartSize);
                                                    if (cnt < 3)
                                                    {
                                                        // The lock serialises logging from parallel part
@@ -565,14 +565,14 @@ namespace Net.Tortevik.Destination.S3
                                                        lock (syncObj)
                                                        {
                                                            queue.Source.Log.Trace(string.Format("PutFileInPartials: uploader.OnExecuteTask error and try again... Bucket: \"{0}\"; Key: \"{1}\"; UploadId: \"{2}\"; PartNumber: \"{3}\"",
-                                                                                                arg3.BucketName,
-                                                                                                arg3.Key,
-                                                                                                string.Format("{0}...{1}", new string(arg3.UploadId.Take(4).ToArray()), new string(arg3.UploadId.Reverse().Take(4).ToArray())),
-                                                                                                arg3.PartNumber),
+                                                                                                request.BucketName,
+                                                                                                request.Key,
+                                                                                                string.Format("{0}...{1}", new string(request.UploadId.Take(4).ToArray()), new string(request.UploadId.Reverse().Take(4).ToArray())),
+                                                                                                request.PartNumber),
                                                                                 ex);
 
                                                            this.Destination.Logger.LogWarning(new InvalidOperationException(errMsg, ex));
-                                                           this.Destination.Logger.LogInfo(string.Format(LocalStrings.FilePartUploadNextTryMessage1, arg3.PartNumber));
+                                                           this.Destination.Logger.LogInfo(string.Format(LocalStrings.FilePartUploadNextTryMessage1, request.PartNumber));
                                                        }
 
                                                        Thread.Sleep(250);
@@ -580,16 +580,16 @@ namespace Net.Tortevik.Destination.S3
                                                    else
                                                    {
                                                        queue.Source.Log.Trace(string.Format("PutFileInPartials: uploader.OnExecuteTask error. Bucket: \"{0}\"; Key: \"{1}\"; UploadId: \"{2}\"; PartNumber: \"{3}\"",
-                                                                                            arg3.BucketName,
-                                                                                            arg3.Key,
-                                                                                            string.Format("{0}...{1}", new string(arg3.UploadId.Take(4).ToArray()), new string(arg3.UploadId.Reverse().Take(4).ToArray())),
-                                                                                            arg3.PartNumber),
+                                                                                            request.BucketName,
+                                                                                            request.Key,
+                                                                                            string.Format("{0}...{1}", new string(request.UploadId.Take(4).ToArray()), new string(request.UploadId.Reverse().Take(4).ToArray())),
+                                                                                            request.PartNumber),
                                                                             ex);
 
                                                        // The final failure carries a message with the part
                                                        // number, offset and size, and passes false as the
                                                        // last argument.
-                                                       throw new DestinationException(4004, errMsg, ex, false);
+                                                       throw new DestinationException(MessageCodes.UploadFileError, errMsg, ex, false);
                                                    }
 
                                                    // A failed attempt loops again, while a successful
@@ -602,7 +602,7 @@ namespace Net.Tortevik.Destination.S3
 
                                            if (resp == null)
                                            {
-                                               throw new DestinationException(4004, string.Format(LocalStrings.FilePartUploadNullResponseErrorMessage1, arg3.PartNumber), false);
+                                               throw new DestinationException(MessageCodes.UploadFileError, string.Format(LocalStrings.FilePartUploadNullResponseErrorMessage1, request.PartNumber), false);
                                            }
 
                                            // The PartETag collected here is what
@@ -610,37 +610,37 @@ namespace Net.Tortevik.Destination.S3
                                            return new PartETag(resp.PartNumber, resp.ETag);
                                        },
                                    OnEndTask =
-                                       (queue, i, arg3, arg4) =>
+                                       (queue, i, request, partETag) =>
                                        {
                                            // The ETag list is shared by parallel tasks, so
                                            // additions are locked on SyncParts.
                                            lock (queue.Source.SyncParts)
                                            {
-                                               queue.Source.UploadResponses.Add(arg4);
+                                               queue.Source.UploadResponses.Add(partETag);
                                                queue.Source.Log.Trace("PutFileInPartials: uploader.OnEndTask adding tag. Bucket: \"{0}\"; Key: \"{1}\"; UploadId: \"{2}\"; PartNumber: \"{3}\"; CurrentETagsCount: \"{4}\"",
-                                                                      arg3.BucketName,
-                                                                      arg3.Key,
-                                                                      string.Format("{0}...{1}", new string(arg3.UploadId.Take(4).ToArray()), new string(arg3.UploadId.Reverse().Take(4).ToArray())),
-                                                                      arg4.PartNumber,
+                                                                      request.BucketName,
+                                                                      request.Key,
+                                                                      string.Format("{0}...{1}", new string(request.UploadId.Take(4).ToArray()), new string(request.UploadId.Reverse().Take(4).ToArray())),
+                                                                      partETag.PartNumber,
                                                                       queue.Source.UploadResponses.Count);
                                            }
                                        },
                                    OnTaskError =
-                                       (queue, i, arg3, arg4) =>
+                                       (queue, i, request, error) =>
                                        {
                                            queue.Source.Log.Trace(string.Format("PutFileInPartials: uploader.OnTaskError cancelling the uploading. Bucket: \"{0}\"; Key: \"{1}\"; UploadId: \"{2}\"; PartNumber: \"{3}\"",
-                                                                                arg3.BucketName,
-                                                                                arg3.Key,
-                                                                                string.Format("{0}...{1}", new string(arg3.UploadId.Take(4).ToArray()), new string(arg3.UploadId.Reverse().Take(4).ToArray())),
-                                                                                arg3.PartNumber),
-                                                                  arg4);
+                                                                                request.BucketName,
+                                                                                request.Key,
+                                                                                string.Format("{0}...{1}", new string(request.UploadId.Take(4).ToArray()), new string(request.UploadId.Reverse().Take(4).ToArray())),
+                                                                                request.PartNumber),
+                                                                  error);
 
                                            // The first part failure cancels the remaining queue;
                                            // the error is stored and rethrown after the wait loop
                                            // ends.
                                            queue.CancelAsync();
 
-                                           uploadError = arg4;
+                                           uploadError = error;
                                        },
                                    OnJobCompleted =
                                        queue =>
@@ -868,7 +868,7 @@ namespace Net.Tortevik.Destination.S3
             }
             catch (Exception ex)
             {
-                throw new DestinationException(4007, LocalStrings.S3DestinationExceptionMessage, ex);
+                throw new DestinationException(MessageCodes.VerifyFilesError, LocalStrings.S3DestinationExceptionMessage, ex);
             }
 
             return ret;

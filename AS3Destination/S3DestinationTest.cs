@@ -73,7 +73,7 @@ namespace Net.Tortevik.Destination.S3
             {
                 // Non-destination failures, such as a temporary file I/O error, are wrapped as
                 // code 4000.
-                throw new DestinationException(4000, LocalStrings.S3DestinationExceptionMessage, ex);
+                throw new DestinationException(MessageCodes.TestError, LocalStrings.S3DestinationExceptionMessage, ex);
             }
             finally
             {
