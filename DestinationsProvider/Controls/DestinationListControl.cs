@@ -353,7 +353,7 @@ namespace DestinationsProvider.Controls
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="DestinationEventArgs"/> instance containing the event data.</param>
-        private void OnClickRemoveRestination(object sender, DestinationEventArgs e)
+        private void OnClickRemoveDestination(object sender, DestinationEventArgs e)
         {
             // Only an explicit No keeps the destination. Without confirmation it is removed at
             // once.
@@ -414,7 +414,7 @@ namespace DestinationsProvider.Controls
                     Destinations[index] = newDestination;
                 }
             };
-            control.ClickRemoveDestination += OnClickRemoveRestination;
+            control.ClickRemoveDestination += OnClickRemoveDestination;
 
             UpdateDestinationItemControl(control);
 

@@ -80,7 +80,7 @@ namespace DestinationsProvider.Controls
             this.mainLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle());
             this.mainLayoutPanel.Size = new System.Drawing.Size(155, 58);
             this.mainLayoutPanel.TabIndex = 1;
-            this.mainLayoutPanel.MouseEnter += new System.EventHandler(this.TableLayoutPanel1MouseEnter);
+            this.mainLayoutPanel.MouseEnter += new System.EventHandler(this.MainLayoutPanelMouseEnter);
             // 
             // destinationPictureBox
             // 

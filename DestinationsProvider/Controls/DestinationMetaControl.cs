@@ -200,11 +200,11 @@ namespace DestinationsProvider.Controls
         private int _licenseLevel;
 
         /// <summary>
-        /// Handles the MouseEnter event of the tableLayoutPanel1 control.
+        /// Handles the MouseEnter event of the mainLayoutPanel control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
-        private void TableLayoutPanel1MouseEnter(object sender, EventArgs e)
+        private void MainLayoutPanelMouseEnter(object sender, EventArgs e)
         {
             RaiseMainPanelMouseEnter(e);
         }

@@ -159,8 +159,7 @@ namespace DestinationsProvider.Controls
         }
         private void OnConfirmConfiguration(object sender, EventArgs e)
         {
-            var c = this.ConfigurationControl;
-            this.Configuration = c.Configuration;
+            this.Configuration = this.ConfigurationControl.Configuration;
             // Setting DialogResult closes the modal dialog with OK. Only this handler sets it.
             DialogResult = DialogResult.OK;
         }
@@ -278,7 +277,7 @@ namespace DestinationsProvider.Controls
                 HideConsistencyMessage();
             }
         }
-        #endregion ConfirgurationControl
+        #endregion ConfigurationControl
 
         #endregion Controls
 
@@ -438,19 +437,19 @@ namespace DestinationsProvider.Controls
                 {
                     if (_jobDescription != null)
                     {
-                        _jobDescription.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnJobDescriptionPropertyChaned);
+                        _jobDescription.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnJobDescriptionPropertyChanged);
                     }
                     _jobDescription = value;
                     if (_jobDescription != null)
                     {
-                        _jobDescription.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnJobDescriptionPropertyChaned);
+                        _jobDescription.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnJobDescriptionPropertyChanged);
                     }
                     UpdateMetaDatas();
                 }
             }
         }
 
-        private void OnJobDescriptionPropertyChaned(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnJobDescriptionPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Only ExecutionMode changes refresh the items; other property changes are ignored.
             if (e.PropertyName == "ExecutionMode")
@@ -461,10 +460,10 @@ namespace DestinationsProvider.Controls
 
         private static IJobDescription GetGlobalJobDescription()
         {
-            Func<IJobDescription> foo = Destinations.GetJobDescription;
+            Func<IJobDescription> getJobDescription = Destinations.GetJobDescription;
             // A null source leaves JobDescription null, and then no refresh is triggered.
-            if (foo == null) return null;
-            return foo();
+            if (getJobDescription == null) return null;
+            return getJobDescription();
         }
 
         #region Nested Types

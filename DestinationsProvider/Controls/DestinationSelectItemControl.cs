@@ -231,8 +231,8 @@ namespace DestinationsProvider.Controls
 
         private static IJobDescription GetGlobalJobDescription()
         {
-            Func<IJobDescription> job = Destinations.GetJobDescription;
-            return job == null ? null : job.Invoke();
+            Func<IJobDescription> getJobDescription = Destinations.GetJobDescription;
+            return getJobDescription == null ? null : getJobDescription.Invoke();
         }
 
         private static ApplicationExecutionMode GetExecutionMode()
