@@ -311,7 +311,6 @@ namespace Net.Tortevik.Destination.Dropbox
 
         private void OnAuthorizationCompleted(object sender, EventArgs e)
         {
-            var configuration = Configuration;
             CurrentAuthControl = ProfileControl;
             ProfileControl.UpdateProfileAsync();
         }

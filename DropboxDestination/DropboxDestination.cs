@@ -62,13 +62,13 @@ namespace Net.Tortevik.Destination.Dropbox
                 return text;
             }
 
-            var configuration = this.Configuration.ConfigurationInfo as DropboxConfigurationInfo;
+            var configurationInfo = this.Configuration.ConfigurationInfo as DropboxConfigurationInfo;
             var files = this.Files as DropboxDestinationFiles;
             try
             {
                 // Wait rethrows a failed request as an AggregateException, which the catch below
                 // handles. The client is released when the account has been read.
-                using (var client = new DropboxClient(configuration.Configuration.AccessToken))
+                using (var client = new DropboxClient(configurationInfo.Configuration.AccessToken))
                 {
                     var tAccount = client.Users.GetCurrentAccountAsync();
                     tAccount.Wait();

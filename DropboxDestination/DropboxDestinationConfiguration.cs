@@ -75,12 +75,11 @@ namespace Net.Tortevik.Destination.Dropbox
         {
             base.CopyTo(configuration);
 
-            (configuration as DropboxDestinationConfiguration).AccessToken = AccessToken;
-            (configuration as DropboxDestinationConfiguration).AccessSecret = AccessSecret;
-            (configuration as DropboxDestinationConfiguration).Auth2Token = Auth2Token;
-            (configuration as DropboxDestinationConfiguration).Path = Path;
-
-            var info = ConfigurationInfo;
+            var target = configuration as DropboxDestinationConfiguration;
+            target.AccessToken = AccessToken;
+            target.AccessSecret = AccessSecret;
+            target.Auth2Token = Auth2Token;
+            target.Path = Path;
         }
 
         #endregion

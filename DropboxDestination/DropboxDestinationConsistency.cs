@@ -8,7 +8,7 @@ namespace Net.Tortevik.Destination.Dropbox
     /// </summary>
     public sealed class DropboxDestinationConsistency : DestinationConsistencyBase
     {
-        public const string ConsistencyCodeUnauthorizied = "auth";
+        public const string ConsistencyCodeUnauthorized = "auth";
 
         #region ctor
 
@@ -30,15 +30,15 @@ namespace Net.Tortevik.Destination.Dropbox
             {
                 // AccessToken already reads Auth2Token.AccessToken, so both checks test the same
                 // value.
-                AssertConsistency(!string.IsNullOrEmpty(configuration.AccessToken) || !string.IsNullOrEmpty(configuration.Auth2Token?.AccessToken), UnauthoriziedMessage);
+                AssertConsistency(!string.IsNullOrEmpty(configuration.AccessToken) || !string.IsNullOrEmpty(configuration.Auth2Token?.AccessToken), UnauthorizedMessage);
             }
         }
 
-        private static IConsistencyMessage UnauthoriziedMessage
+        private static IConsistencyMessage UnauthorizedMessage
         {
             // Created lazily and shared by all instances so add and remove act on the same
             // message.
-            get { return _unauthoriziedMessage ?? (_unauthoriziedMessage = new DefaultConsistencyMessage(ConsistencyCodeUnauthorizied, ConsistencyType.Error, Resources.LocalStrings.ConsistencyUnauthorized, 0)); }
+            get { return _unauthorizedMessage ?? (_unauthorizedMessage = new DefaultConsistencyMessage(ConsistencyCodeUnauthorized, ConsistencyType.Error, Resources.LocalStrings.ConsistencyUnauthorized, 0)); }
         }
 
         #endregion
@@ -61,7 +61,7 @@ namespace Net.Tortevik.Destination.Dropbox
 
         #region Fields
 
-        private static IConsistencyMessage _unauthoriziedMessage;
+        private static IConsistencyMessage _unauthorizedMessage;
         #endregion
     }
 }

@@ -13,15 +13,15 @@ namespace Net.Tortevik.Destination.Dropbox.Controls {
       InitializeComponent();
       // Keep the designer text as the format template before Load overwrites it; the filled-in
       // text has no {0} left to format.
-      MessageLabel = textBox1.Text;
+      MessageTemplate = textBox1.Text;
     }
 
     private void AuthorizeControlLoad(object sender, EventArgs e) {
-      var jd = GetJobDescription();
-      textBox1.Text = jd != null ? string.Format(MessageLabel, jd.ProductName) : textBox1.Text;
+      var jobDescription = GetJobDescription();
+      textBox1.Text = jobDescription != null ? string.Format(MessageTemplate, jobDescription.ProductName) : textBox1.Text;
     }
 
-    protected string MessageLabel { get; private set; }
+    protected string MessageTemplate { get; private set; }
 
     public event EventHandler<AppAuthorizationEventArgs> WaitAuthorization;
 
@@ -50,8 +50,8 @@ namespace Net.Tortevik.Destination.Dropbox.Controls {
     /// Refills the text when the job description has changed after load.
     /// </summary>
     public void UpdateData() {
-      var jd = GetJobDescription();
-      textBox1.Text = jd != null ? string.Format(MessageLabel, jd.ProductName) : textBox1.Text;
+      var jobDescription = GetJobDescription();
+      textBox1.Text = jobDescription != null ? string.Format(MessageTemplate, jobDescription.ProductName) : textBox1.Text;
     }
   }
 }

@@ -15,10 +15,10 @@ namespace Net.Tortevik.Destination.Dropbox.Controls {
           var url = DropboxOAuth2Helper.GetAuthorizeUri(OAuthResponseType.Code, AppData.GetAppKey(), string.Empty);
           var result = new AppAuthorizationEventArgs(url.ToString());
           args.Result = result;
-        } catch(Exception eex) {
+        } catch(Exception ex) {
           // Stored as the result, because reading Result after an unhandled error would throw in
           // the completion handler.
-          args.Result = eex;
+          args.Result = ex;
         }
       };
       worker.RunWorkerCompleted += (o, args) => {

@@ -23,7 +23,7 @@ namespace Net.Tortevik.Destination.Dropbox.Ext {
         returns = path;
       } else {
         // Each separator other than the first is rewritten to the first.
-        var builded = (PathSeparators.Length > 1) ?
+        returns = (PathSeparators.Length > 1) ?
           ((Func<string>)delegate {
             var resultPath = new StringBuilder(path);
             var replaceTo = PathSeparators[0];
@@ -33,7 +33,6 @@ namespace Net.Tortevik.Destination.Dropbox.Ext {
             }
             return resultPath.ToString();
           })() : path;
-        returns = builded;
       }
 
       if (returns != null && !returns.StartsWith("/")) {
