@@ -88,14 +88,14 @@ namespace SqlBF.Net
                             client.Login(smtp.SmtpUser, smtp.SmtpPassword);
                         }
 
-                        var m = new Rebex.Mail.MailMessage
+                        var message = new Rebex.Mail.MailMessage
                         {
                             From = smtp.AddressFrom,
                             To = smtp.AddressTo,
                             Subject = subject,
                             BodyText = body
                         };
-                        client.Send(m);
+                        client.Send(message);
                     }
                     catch (Rebex.Net.SmtpException ex)
                     {
@@ -185,12 +185,12 @@ namespace SqlBF.Net
                     writer.WriteLine("AUTH LOGIN");
                     writer.Flush();
 
-                    DateTime d = DateTime.Now;
+                    DateTime start = DateTime.Now;
                     // The EHLO reply's 250 lines are skipped; the first other line answers AUTH LOGIN.
                     // After 5 seconds of 250 lines the test gives up and reports 0.
                     while ((response = reader.ReadLine()) != null && GetCode(response) == 250)
                     {
-                        if (DateTime.Now.Subtract(d).TotalSeconds > 5) { return 0; }
+                        if (DateTime.Now.Subtract(start).TotalSeconds > 5) { return 0; }
                     }
 
                     if (GetCode(response) != 334) { return GetCode(response); }
